@@ -1,0 +1,57 @@
+using System;
+using EPiServer.Core;
+using EPiServer.Research.Wiki.Core;
+using EPiServer.Research.Wiki.DynamicContent;
+
+namespace EPiServer.Research.Wiki.Units
+{
+    /// <summary>
+    /// Shows articles that are currently being edited
+    /// Properties: Max links to show. Default 5. How many articles will be showned in the list.
+    /// </summary>
+    public class EditedNow : WikiElement
+    {
+        protected EPiServer.Web.WebControls.Translate Translate1;
+        protected EPiServer.Web.WebControls.PageList ArticleList;
+
+        protected override void CreateProperties()
+        {
+            PropertyNumber p1 = new PropertyNumber(5);
+            p1.Name = "Max links to show";
+            properties.Add(p1);
+
+        }
+
+        public string EditorName(PageData pd)
+        {
+            return EditManager.Instance.WhoLocked(pd.PageLink).DisplayName;
+        }
+
+        public override void SetProperties(PropertyDataCollection pdc)
+        {
+            ArticleList.DataSource = (EditManager.Instance.ListLockedPages());
+            ArticleList.MaxCount = Convert.ToInt32(Properties["Max links to show"].Value);
+            ArticleList.DataBind();
+        }
+
+        protected string GetTitle(object o)
+        {
+            PageData p = o as PageData;
+            if (p.PageTypeName == "[Wiki] Article") return p.PageName;
+            else return WikiManager.Instance.GetWikiArticle(p).PageName + " > " + p.PageName;
+        }
+
+        /// <summary>
+        /// Handles the Load event of the Page control.
+        /// </summary>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+
+        protected override string GetAscxUrl()
+        {
+            return "~/Templates/WikiX/Units/EditedNow.ascx";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Wiki.EPiServer.Research.Wiki.Pages
+{
+    public class ajaxcall
+    {
+        public ajaxcall()
+        {
+        }
+
+    }
+}
