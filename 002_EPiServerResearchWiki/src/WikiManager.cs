@@ -12,7 +12,6 @@ using EPiServer.Security;
 using System.Threading;
 using System.Text;
 using System.Globalization;
-using WikiSyntax;
 using System.Web.Routing;
 using EPiServer.Research.Wiki.Core;
 using EPiServer.DataAccess;

@@ -10,7 +10,6 @@ using System.Web.Compilation;
 
 using System.Web;
 using EPiServer.Configuration;
-using WikiSyntax;
 using EPiServer.Data.Dynamic;
 using System.Xml.Serialization;
 

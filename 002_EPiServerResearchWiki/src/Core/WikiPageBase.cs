@@ -9,6 +9,7 @@ using EPiServer.Configuration;
 using System.Text;
 using System.Xml;
 using EPiServer.Filters;
+using EPiServer.Templates.RelatePlus.Templates.PageEntity;
 
 namespace EPiServer.Research.Wiki.Core
 {
@@ -30,6 +31,25 @@ namespace EPiServer.Research.Wiki.Core
 			get
 			{
 				return new PageDataCollection(); // Override to have nodes in the rss feed
+			}
+		}
+
+		private EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity _currentPageEntity;
+
+		/// <summary>
+		/// The page entity of the current article, created on first use; null for other pages.
+		/// </summary>
+		public EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity CurrentPageEntity
+		{
+			get
+			{
+				if (_currentPageEntity == null && CurrentPage.PageTypeName == WikiManager.WIKIARTICLENAME)
+				{
+					_currentPageEntity = PageEntityHandler.GetPageEntityByGUID(CurrentPage.PageGuid);
+					if (_currentPageEntity == null)
+						_currentPageEntity = PageEntityHandler.AddPageEntity((EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity)Activator.CreateInstance(PageEntityUtils.GetPageEntityType(CurrentPage), CurrentPage.PageGuid, EPiServer.Common.SiteHandler.CurrentSite));
+				}
+				return _currentPageEntity;
 			}
 		}
 

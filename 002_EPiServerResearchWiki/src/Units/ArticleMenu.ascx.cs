@@ -17,7 +17,6 @@ using EPiServer.Web.PropertyControls;
 using EPiServer.Web.Routing;
 using EPiServer.Web.WebControls;
 
-using WikiSyntax;
 
 namespace EPiServer.Research.Wiki.Units
 {

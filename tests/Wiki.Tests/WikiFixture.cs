@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Principal;
+using System.Threading;
+using EPiServer;
+using EPiServer.Core;
+using EPiServer.Research.Wiki;
+using EPiServer.Web.Hosting;
+using Xunit;
+
+namespace WikiTests
+{
+    /// <summary>The site's start-up content in the in-memory host, with the wiki's names built.</summary>
+    public class WikiFixture
+    {
+        public static readonly string Root = FindRoot();
+
+        public WikiFixture()
+        {
+            DataFactory.Instance.LoadContent(Path.Combine(Root, "site", "App_Data", "Content.xml"));
+            LanguageManager.Instance.Load(Path.Combine(Root, "site", "lang"));
+            UnifiedDirectory.RootPath = Path.Combine(Path.GetTempPath(), "wiki-tests-" + Guid.NewGuid().ToString("N"));
+            WikiManager.Instance.Initialize();
+            WikiManager.Instance.InitRootWikis();
+            Wiki = WikiManager.Instance.GetWikiRoot(Page("/wiki/").PageLink).PageLink;
+            WaitFor(() => WikiManager.Instance.FindWikiArticle(Wiki, "wiki") != PageReference.EmptyReference);
+        }
+
+        public PageReference Wiki { get; private set; }
+
+        public static PageData Page(string path)
+        {
+            PageData pd = DataFactory.Instance.GetPage(PageReference.StartPage);
+            foreach (string segment in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                pd = DataFactory.Instance.GetChildren(pd.PageLink).First(p => p.URLSegment == segment);
+            return pd;
+        }
+
+        public static void SignIn(string user, params string[] roles)
+        {
+            Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(user ?? ""), roles);
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "EPiServer.Research.Wiki.csproj")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return dir;
+        }
+    }
+
+    [CollectionDefinition("wiki")]
+    public class WikiCollection : ICollectionFixture<WikiFixture> { }
+}
