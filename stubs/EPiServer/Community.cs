@@ -234,7 +234,7 @@ namespace EPiServer.Common.Data
                 string name = ConfigurationManager.AppSettings["EntityProvider:" + t.FullName];
                 if (name != null)
                 {
-                    Type providerType = System.Web.Compilation.BuildManager.GetType(name, true);
+                    Type providerType = Type.GetType(name, true);
                     System.Reflection.MethodInfo get = providerType.GetMethod("GetProviderInstance", Type.EmptyTypes);
                     IEntityProvider p = (IEntityProvider)(get != null ? get.Invoke(null, null) : Activator.CreateInstance(providerType));
                     RegisterEntityProvider(t, p);

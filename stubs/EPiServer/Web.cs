@@ -112,7 +112,7 @@ namespace EPiServer
     }
 
     /// <summary>A user control on a page that shows a CMS page.</summary>
-    public class UserControlBase : UserControl, IPageSource
+    public class UserControlBase : UserControl
     {
         public PageData CurrentPage
         {

@@ -151,7 +151,7 @@ namespace EPiServer.Web.WebControls
             foreach (Match m in Marker.Matches(html))
             {
                 Controls.Add(new LiteralControl(html.Substring(at, m.Index - at)));
-                IDynamicContent dc = (IDynamicContent)Activator.CreateInstance(System.Web.Compilation.BuildManager.GetType(HttpUtility.HtmlDecode(m.Groups[1].Value), true));
+                IDynamicContent dc = (IDynamicContent)Activator.CreateInstance(Type.GetType(HttpUtility.HtmlDecode(m.Groups[1].Value), true));
                 dc.State = HttpUtility.HtmlDecode(m.Groups[2].Value);
                 Control c = dc.GetControl((PageBase)Page);
                 c.ID = "dc" + n++;

@@ -35,7 +35,7 @@ namespace EPiServer.Research.Wiki.Units
         {
             // The function script is registered under one key, so it is emitted only once. The
             // per-button call is keyed by ClientID, so each search box gets its own.
-            Page.ClientScript.RegisterStartupScript(GetType(), "addClickFunctionScript", _addClickFunctionScript, true);
+            Page.ClientScript.RegisterStartupScript(GetType(), "addClickFunctionScript", string.Format(_addClickFunctionScript), true);
             string script = string.Format(_addClickScript, searchbutton.ClientID);
             Page.ClientScript.RegisterStartupScript(GetType(), "click_" + searchbutton.ClientID, script, true);
 

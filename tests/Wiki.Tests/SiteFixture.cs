@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace WikiTests
+{
+    /// <summary>The site started through the README's start command on a free port, stopped at the end.</summary>
+    public class SiteFixture : IDisposable
+    {
+        private readonly Process process;
+        public readonly int Port;
+
+        public SiteFixture()
+        {
+            Port = FreePort();
+            process = Start(Port, "");
+            for (int i = 0; i < 240; i++)
+            {
+                try
+                {
+                    if (new Browser(this).Get("/wiki/").Contains("<html"))
+                        return;
+                }
+                catch (Exception) { }
+                Thread.Sleep(500);
+            }
+            throw new Exception("The site did not start");
+        }
+
+        private Process Start(int port, string arguments)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", Path.Combine(WikiFixture.Root, "start") + " " + arguments) { UseShellExecute = false };
+            psi.EnvironmentVariables["WIKI_PORT"] = port.ToString();
+            psi.EnvironmentVariables["WIKI_DB_PORT"] = FreePort().ToString();
+            return Process.Start(psi);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            Start(Port, "stop").WaitForExit();
+            process.WaitForExit(10000);
+        }
+    }
+
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture> { }
+
+    /// <summary>Fetches pages with cookies, follows redirects and posts Web Forms with their hidden fields.</summary>
+    public class Browser
+    {
+        private readonly HttpClient client;
+        private readonly Uri root;
+        public Uri Url { get; private set; }
+        public string Html { get; private set; }
+        public HttpStatusCode Status { get; private set; }
+        public List<Uri> Redirects { get; private set; }
+
+        public Browser(SiteFixture site)
+        {
+            root = new Uri("http://127.0.0.1:" + site.Port + "/");
+            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromSeconds(120) };
+        }
+
+        public static Browser SignedIn(SiteFixture site, string user)
+        {
+            Browser b = new Browser(site);
+            b.Get("/ui/login.aspx");
+            b.Post(new Dictionary<string, string> { { "UserName", user }, { "Password", user }, { "SignIn", "Sign in" } });
+            return b;
+        }
+
+        public string Get(string url) { return Send(new HttpRequestMessage(HttpMethod.Get, new Uri(Url ?? root, url))); }
+
+        /// <summary>Posts the page's form (first form, or the one containing the named field) with its hidden fields and the given values.</summary>
+        public string Post(Dictionary<string, string> values, string eventTarget = null)
+        {
+            Match form = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline);
+            Dictionary<string, string> fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(form.Groups[2].Value, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
+                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            if (eventTarget != null)
+                fields["__EVENTTARGET"] = eventTarget;
+            foreach (KeyValuePair<string, string> kv in values)
+                fields[FieldName(kv.Key)] = kv.Value;
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url, WebUtility.HtmlDecode(form.Groups[1].Value)))
+            {
+                Content = new FormUrlEncodedContent(fields)
+            };
+            return Send(request);
+        }
+
+        /// <summary>The full name of a field whose name ends in the given ID (or the name itself).</summary>
+        public string FieldName(string id)
+        {
+            Match m = Regex.Match(Html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"");
+            return m.Success ? m.Groups[1].Value : id;
+        }
+
+        /// <summary>The postback target of the link button with the given text (the n-th such).</summary>
+        public string LinkButton(string text, int n = 0)
+        {
+            return WebUtility.HtmlDecode(Regex.Matches(Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>" + Regex.Escape(text) + "<")[n].Groups[1].Value);
+        }
+
+        private string Send(HttpRequestMessage request)
+        {
+            Redirects = new List<Uri>();
+            for (int i = 0; i < 10; i++)
+            {
+                HttpResponseMessage response = client.SendAsync(request).Result;
+                Url = request.RequestUri;
+                Status = response.StatusCode;
+                Html = response.Content.ReadAsStringAsync().Result;
+                if ((int)Status < 300 || (int)Status >= 400)
+                    return Html;
+                Uri next = new Uri(Url, response.Headers.Location);
+                Redirects.Add(next);
+                request = new HttpRequestMessage(HttpMethod.Get, next);
+            }
+            return Html;
+        }
+    }
+}
