@@ -814,7 +814,7 @@ namespace EPiServer.Research.Wiki
                 hasChanged = true;
             }
 
-            if (!string.IsNullOrEmpty(Type) && (string)pd["Type"] != Type)
+            if (!string.IsNullOrEmpty(Type) && (string)pd["Style"] != Type)
             {
                 pd.SetValue("Style", Type);
                 hasChanged = true;

@@ -178,6 +178,8 @@ namespace EPiServer
         /// <summary>Saves a new published version of the page and raises PublishedPage.</summary>
         public PageReference Save(PageData page, SaveAction action)
         {
+            if (string.IsNullOrEmpty(page.PageName))
+                throw new ArgumentException("A page needs a name.");
             PageData pd = page.CreateWritableClone();
             DateTime now = DateTime.Now;
             string user = PrincipalInfo.CurrentPrincipal.Identity.Name;
@@ -194,8 +196,7 @@ namespace EPiServer
                     pd.SetValue("PageCreated", now);
                     pd.SetValue("PageCreatedBy", user);
                 }
-                if (string.IsNullOrEmpty(pd.URLSegment))
-                    pd.SetValue("PageURLSegment", CreateUrlSegment(pd.PageName, pd.ParentLink, id));
+                pd.SetValue("PageURLSegment", CreateUrlSegment(string.IsNullOrEmpty(pd.URLSegment) ? pd.PageName : pd.URLSegment, pd.ParentLink, id));
                 pd.SetValue("PageChanged", now);
                 pd.SetValue("PageChangedBy", user);
                 if (pd["StartPublish"] == null)
@@ -214,6 +215,7 @@ namespace EPiServer
             return Save(page, action);
         }
 
+        /// <summary>Lower-case letters, digits and dashes, unique among the page's siblings.</summary>
         private string CreateUrlSegment(string name, PageReference parent, int id)
         {
             StringBuilder sb = new StringBuilder();

@@ -1,6 +1,7 @@
 // Stand-in for the host's sign-in page (not the real product): forms authentication against the
 // users listed in web.config.
 using System;
+using System.Web.Configuration;
 using System.Web.Security;
 using System.Web.UI.WebControls;
 
@@ -17,7 +18,11 @@ namespace EPiServer.UI
 #pragma warning disable 618
             if (FormsAuthentication.Authenticate(UserName.Text, Password.Text))
 #pragma warning restore 618
-                FormsAuthentication.RedirectFromLoginPage(UserName.Text, false);
+            {
+                FormsAuthentication.SetAuthCookie(UserName.Text, false);
+                AuthenticationSection auth = (AuthenticationSection)WebConfigurationManager.GetSection("system.web/authentication");
+                Response.Redirect(Request.QueryString["ReturnUrl"] ?? auth.Forms.DefaultUrl);
+            }
             else
                 Message.Text = "Wrong user name or password.";
         }

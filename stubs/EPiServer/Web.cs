@@ -453,7 +453,8 @@ namespace EPiServer.Web
             byte[] data = ToArray();
             if (_response.ContentType.StartsWith("text/html", StringComparison.OrdinalIgnoreCase))
                 data = _response.ContentEncoding.GetBytes(HtmlRewriteToExternal.Rewrite(_response.ContentEncoding.GetString(data), _internalUrl));
-            _inner.Write(data, 0, data.Length);
+            if (data.Length > 0)
+                _inner.Write(data, 0, data.Length);
             _inner.Flush();
             _inner.Close();
             base.Close();

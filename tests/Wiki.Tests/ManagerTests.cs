@@ -98,5 +98,62 @@ namespace WikiTests
             WikiFixture.SignIn("other");
             Assert.True(locks.GetLock(pr));
         }
+
+        [Fact]
+        public void UpdatesSaveOnlyOnAChangeOrAComment()
+        {
+            PageReference article = NewArticle("Updates " + Guid.NewGuid().ToString("N"));
+            PageReference section = Wiki.CreateNewSection(article, "Part", "Section", "text", "", PageReference.EmptyReference);
+            Func<PageReference, int> versions = pr => PageVersion.List(pr).Count;
+
+            Wiki.UpdateArticle(article, "", DataFactory.Instance.GetPage(article)["MainBody"] as string, "", false, new int[0]);
+            Wiki.UpdateSection(section, "Part", "", "text", "");
+            Wiki.UpdateSection(section, "", null, "text", null);
+            Assert.Equal(1, versions(article));
+            Assert.Equal(1, versions(section));
+
+            Wiki.UpdateArticle(article, "", DataFactory.Instance.GetPage(article)["MainBody"] as string, "just a comment", false, new int[0]);
+            Wiki.UpdateArticle(article, "", "changed", "", true, new int[] { 1 });
+            Wiki.UpdateSection(section, "Part", "Note", "text", "");
+            Assert.Equal(3, versions(article));
+            Assert.Equal(2, versions(section));
+            Assert.Equal("Note", DataFactory.Instance.GetPage(section)["Style"]);
+            Assert.Equal(true, DataFactory.Instance.GetPage(article)["ShowTOC"]);
+        }
+
+        [Fact]
+        public void DeletedSectionsLeaveTheArticleButNotItsHistory()
+        {
+            PageReference article = NewArticle("Deleting " + Guid.NewGuid().ToString("N"));
+            PageReference first = Wiki.CreateNewSection(article, "First", "Section", "1", "", PageReference.EmptyReference);
+            PageReference middle = Wiki.CreateNewSection(article, "Middle", "Section", "2", "", PageReference.EmptyReference);
+            PageReference last = Wiki.CreateNewSection(article, "Last", "Section", "3", "", PageReference.EmptyReference);
+            Assert.False(Wiki.CanMoveUpSection(first));
+            Assert.True(Wiki.CanMoveDownSection(first));
+            Assert.True(Wiki.CanMoveUpSection(last));
+            Assert.False(Wiki.CanMoveDownSection(last));
+
+            Wiki.DeleteSection(last);
+            Assert.Equal(new[] { "First", "Middle" }, Wiki.GetSections(article).Select(p => p.PageName));
+            Assert.False(Wiki.CanMoveDownSection(middle));
+            Assert.Contains(Wiki.ListAllArticleVersions(article), v => v.Name == "Last");
+            Assert.Equal(3, Wiki.GetSections(article, true).Count);
+        }
+
+        [Fact]
+        public void RestoringTheWholeArticleHidesLaterSections()
+        {
+            PageReference article = NewArticle("Whole " + Guid.NewGuid().ToString("N"));
+            PageReference early = Wiki.CreateNewSection(article, "Early", "Section", "early", "", PageReference.EmptyReference);
+            Thread.Sleep(20);
+            DateTime then = DateTime.Now;
+            Thread.Sleep(20);
+            Wiki.CreateNewSection(article, "Late", "Section", "late", "", PageReference.EmptyReference);
+            Wiki.UpdateSection(early, "Early", "Section", "early, edited", "");
+
+            Wiki.RestoreEntireArticle(early, then);
+            Assert.Equal(new[] { "Early" }, Wiki.GetSections(article).Select(p => p.PageName));
+            Assert.Equal("early", DataFactory.Instance.GetPage(early)["MainBody"]);
+        }
     }
 }

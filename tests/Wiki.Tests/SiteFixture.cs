@@ -35,6 +35,8 @@ namespace WikiTests
             throw new Exception("The site did not start");
         }
 
+        public string Url(string path) { return "http://127.0.0.1:" + Port + path; }
+
         private Process Start(int port, string arguments)
         {
             ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", Path.Combine(WikiFixture.Root, "start") + " " + arguments) { UseShellExecute = false };
@@ -76,6 +78,7 @@ namespace WikiTests
         {
             root = new Uri("http://127.0.0.1:" + site.Port + "/");
             client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromSeconds(120) };
+            client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (X11; Linux x86_64) Chrome/120.0 Safari/537.36");
         }
 
         public static Browser SignedIn(SiteFixture site, string user)
@@ -87,6 +90,11 @@ namespace WikiTests
         }
 
         public string Get(string url) { return Send(new HttpRequestMessage(HttpMethod.Get, new Uri(Url ?? root, url))); }
+
+        public string Send(HttpMethod method, string url, Dictionary<string, string> form)
+        {
+            return Send(new HttpRequestMessage(method, new Uri(Url ?? root, url)) { Content = new FormUrlEncodedContent(form) });
+        }
 
         /// <summary>Posts the page's form (first form, or the one containing the named field) with its hidden fields and the given values.</summary>
         public string Post(Dictionary<string, string> values, string eventTarget = null)

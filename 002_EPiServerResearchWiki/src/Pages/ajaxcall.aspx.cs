@@ -16,6 +16,7 @@ namespace EPiServer.Research.Wiki.Pages
             string toc = Request["TOC"];
             string[] categories = Request["Categories"].Split(';');
             string text = Request["Text"];
+            WikiManager.Instance.UpdateArticle(EPiServer.Core.PageReference.Parse(pr), fTitle, text, comment, string.Equals(toc, "true", StringComparison.OrdinalIgnoreCase), Array.ConvertAll(Array.FindAll(categories, c => c.Length > 0), int.Parse));
         }
     }
 }
