@@ -26,7 +26,9 @@ namespace WikiTests
             {
                 try
                 {
-                    if (new Browser(this).Get("/wiki/").Contains("<html"))
+                    Browser b = new Browser(this);
+                    b.Get("/wiki/");
+                    if (b.Status == HttpStatusCode.OK)
                         return;
                 }
                 catch (Exception) { }
