@@ -363,9 +363,8 @@ namespace EPiServer.Research.Wiki
                 {
                     foreach(string s in WikiPageNames[curWiki.PageLink].Keys)
                     {
-                        // Contains is case-sensitive and the keys are lower-case, so the query
-                        // should be lower-case.
-                        if(s.Contains(query))
+                        // The keys are lower-case, so the query is lower-cased to match in any case.
+                        if(s.Contains(query.ToLower()))
                         {
                             tor.Add(s);
                         }
