@@ -108,7 +108,7 @@ namespace EPiServer.Web.WebControls
     /// <summary>
     /// Renders a property of PageLink's page or of the nearest page source. An XHTML value's
     /// dynamic-content markers (&lt;dynamiccontent type="..." state="..." /&gt;) become the
-    /// controls that IDynamicContent.GetControl gives.
+    /// controls that IDynamicContent.GetControl gives, data-bound.
     /// </summary>
     public class Property : Control, INamingContainer
     {
@@ -156,6 +156,7 @@ namespace EPiServer.Web.WebControls
                 Control c = dc.GetControl((PageBase)Page);
                 c.ID = "dc" + n++;
                 Controls.Add(c);
+                c.DataBind();
                 at = m.Index + m.Length;
             }
             Controls.Add(new LiteralControl(html.Substring(at)));

@@ -116,6 +116,18 @@ namespace WikiTests
             return Send(request);
         }
 
+        /// <summary>Posts the page's form as multipart data with a file in the named file field.</summary>
+        public string Upload(string fileField, string fileName, byte[] content, string button)
+        {
+            Match form = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline);
+            MultipartFormDataContent data = new MultipartFormDataContent();
+            foreach (Match m in Regex.Matches(form.Groups[2].Value, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
+                data.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+            data.Add(new StringContent("Upload"), FieldName(button));
+            data.Add(new ByteArrayContent(content), FieldName(fileField), fileName);
+            return Send(new HttpRequestMessage(HttpMethod.Post, new Uri(Url, WebUtility.HtmlDecode(form.Groups[1].Value))) { Content = data });
+        }
+
         /// <summary>The full name of a field whose name ends in the given ID (or the name itself).</summary>
         public string FieldName(string id)
         {

@@ -31,7 +31,7 @@ namespace EPiServer.Research.Wiki.Units
 		public override void SetProperties(PropertyDataCollection pdc)
 		{
 			ArticleList.DataSource = WikiManager.Instance.RecentlyCreatedArticles(this.CurrentPage.PageLink);
-			ArticleList.MaxCount = Convert.ToInt32(this.Properties["Max links to show"].Value);
+			ArticleList.MaxCount = Convert.ToInt32(pdc["Max links to show"].Value);
 			ArticleList.DataBind();
 		}
 

@@ -44,7 +44,7 @@ namespace EPiServer.Research.Wiki.Units
         public override void SetProperties(PropertyDataCollection pdc)
         {
             this.ArticleList.DataSource = EditManager.Instance.ListLockedPages();
-            this.ArticleList.MaxCount = Convert.ToInt32(Properties["Max links to show"].Value);
+            this.ArticleList.MaxCount = Convert.ToInt32(pdc["Max links to show"].Value);
 
             ArticleList.DataBind();
         }

@@ -30,11 +30,11 @@ namespace EPiServer.Research.Wiki.Units
     }
 
     /// <summary>
-    /// The saved setting is read from Properties, not from the pdc argument.
+    /// The saved setting is read from the pdc argument, the element's stored properties.
     /// </summary>
     public override void SetProperties(PropertyDataCollection pdc)
     {
-      this.ArticleList.MaxCount = Convert.ToInt32(this.Properties["Max links to show"].Value);
+      this.ArticleList.MaxCount = Convert.ToInt32(pdc["Max links to show"].Value);
       this.ArticleList.DataSource = (object) WikiManager.Instance.MostDiscussed(this.CurrentPage.PageLink, this.ArticleList.MaxCount);
       ((Control) this.ArticleList).DataBind();
     }

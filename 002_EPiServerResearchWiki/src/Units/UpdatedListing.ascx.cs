@@ -30,7 +30,7 @@ namespace EPiServer.Research.Wiki.Units
 		public override void SetProperties(PropertyDataCollection pdc)
 		{
 			ArticleList.DataSource = WikiManager.Instance.RecentlyUpdatedArticles(this.CurrentPage.PageLink);
-			ArticleList.MaxCount = Convert.ToInt32(this.Properties.Get("Max links to show").Value);
+			ArticleList.MaxCount = Convert.ToInt32(pdc.Get("Max links to show").Value);
 			ArticleList.DataBind();
 		}
 
@@ -61,7 +61,7 @@ namespace EPiServer.Research.Wiki.Units
 
         protected override string GetAscxUrl()
         {
-            return "~/EPiServer.Research.Wiki/Units/UpdatedArticle.ascx";
+            return "~/EPiServer.Research.Wiki/Units/UpdatedListing.ascx";
         }
 
 	}
