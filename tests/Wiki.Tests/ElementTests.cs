@@ -14,7 +14,7 @@ using Xunit;
 
 namespace WikiTests
 {
-    [Collection("site")]
+    [Collection("wiki")]
     public class ElementTests
     {
         private readonly SiteFixture site;

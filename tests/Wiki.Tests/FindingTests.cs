@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WikiTests
 {
-    [Collection("site")]
+    [Collection("wiki")]
     public class FindingTests
     {
         private readonly SiteFixture site;

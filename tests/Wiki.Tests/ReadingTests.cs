@@ -4,7 +4,7 @@ using Xunit;
 
 namespace WikiTests
 {
-    [Collection("site")]
+    [Collection("wiki")]
     public class ReadingTests
     {
         private readonly SiteFixture site;

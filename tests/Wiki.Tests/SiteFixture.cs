@@ -17,6 +17,10 @@ namespace WikiTests
     {
         private readonly Process process;
         public readonly int Port;
+        public readonly int DbPort = FreePort();
+
+        /// <summary>The site's PostgreSQL database.</summary>
+        public string ConnectionString { get { return "Host=127.0.0.1;Port=" + DbPort + ";Username=postgres;Database=postgres"; } }
 
         public SiteFixture()
         {
@@ -43,7 +47,7 @@ namespace WikiTests
         {
             ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", Path.Combine(WikiFixture.Root, "start") + " " + arguments) { UseShellExecute = false };
             psi.EnvironmentVariables["WIKI_PORT"] = port.ToString();
-            psi.EnvironmentVariables["WIKI_DB_PORT"] = FreePort().ToString();
+            psi.EnvironmentVariables["WIKI_DB_PORT"] = DbPort.ToString();
             return Process.Start(psi);
         }
 
@@ -62,9 +66,6 @@ namespace WikiTests
             process.WaitForExit(10000);
         }
     }
-
-    [CollectionDefinition("site")]
-    public class SiteCollection : ICollectionFixture<SiteFixture> { }
 
     /// <summary>Fetches pages with cookies, follows redirects and posts Web Forms with their hidden fields.</summary>
     public class Browser

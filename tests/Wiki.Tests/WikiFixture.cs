@@ -59,5 +59,5 @@ namespace WikiTests
     }
 
     [CollectionDefinition("wiki")]
-    public class WikiCollection : ICollectionFixture<WikiFixture> { }
+    public class WikiCollection : ICollectionFixture<WikiFixture>, ICollectionFixture<SiteFixture> { }
 }

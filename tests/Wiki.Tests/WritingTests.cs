@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WikiTests
 {
-    [Collection("site")]
+    [Collection("wiki")]
     public class WritingTests
     {
         private readonly SiteFixture site;

@@ -45,6 +45,27 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox
 			}
         }
 
+        /// <summary>
+        /// Sets Tags from the hidden field's "id|name" list and the name typed in the input, and
+        /// hands them on through ClientDataAvailable; then shows the tags that were kept.
+        /// </summary>
+        protected void AutocompleteInputButton_Click(object sender, EventArgs e)
+        {
+            TagCollection tags = new TagCollection();
+            foreach (string entry in InputHidden.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                tags.Add(new Tag(entry.Substring(entry.IndexOf('|') + 1)));
+            if (AutocompleteInputText.Value.Trim().Length > 0)
+                tags.Add(new Tag(AutocompleteInputText.Value.Trim()));
+            Tags = tags;
+
+            if (ClientDataAvailable != null)
+                ClientDataAvailable(this, EventArgs.Empty);
+
+            AutocompleteInputText.Value = string.Empty;
+            InitInputHidden();
+            DataBind();
+        }
+
         private void InitInputHidden()
         {
             string strResult = string.Empty;

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox.TagBoxAjax" %>
