@@ -535,6 +535,7 @@ namespace EPiServer.UI
 
 namespace EPiServer.UI.WebControls
 {
+    [ParseChildren(false), PersistChildren(true)]
     public class TabStrip : System.Web.UI.WebControls.WebControl { }
 
     public class Tab : System.Web.UI.WebControls.WebControl

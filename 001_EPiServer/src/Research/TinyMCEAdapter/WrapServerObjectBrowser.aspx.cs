@@ -30,9 +30,9 @@ namespace EPiServer.Research.TinyMCEAdapter
             {
                 string type = Request["type"];
                 if (type.ToLower() != "file")
-                    TabSelectPage.Visible = false;
-                else
                     TabSelectFile.Visible = false;
+                else
+                    TabSelectPage.Visible = false;
             }
         }
 
