@@ -81,13 +81,6 @@ namespace WikiTests
             WikiFixture.SignIn("editor");
         }
 
-        private PageReference NewArticle(string name)
-        {
-            PageReference pr = Wiki.CreateNewArticle(fixture.Wiki, name, "<p>" + name + "</p>", "", "", false, new int[0]);
-            WikiFixture.WaitFor(() => Wiki.FindWikiArticle(fixture.Wiki, name) == pr);
-            return pr;
-        }
-
         [Fact]
         public void UnknownCategoryNamesAreDropped()
         {
@@ -98,7 +91,7 @@ namespace WikiTests
         [Fact]
         public void SearchFilterRemovesEveryDiscussion()
         {
-            PageReference article = NewArticle("Filtered " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Filtered " + Guid.NewGuid().ToString("N"));
             Wiki.AddDicussionPost(article, "one");
             Wiki.AddDicussionPost(article, "two");
             PageDataCollection pages = DataFactory.Instance.FindPagesWithCriteria(article, new PropertyCriteriaCollection());
@@ -111,9 +104,9 @@ namespace WikiTests
         [Fact]
         public void RecentListsPutTheNewestFirst()
         {
-            PageReference older = NewArticle("Older " + Guid.NewGuid().ToString("N"));
+            PageReference older = fixture.NewArticle("Older " + Guid.NewGuid().ToString("N"));
             System.Threading.Thread.Sleep(20);
-            PageReference newer = NewArticle("Newer " + Guid.NewGuid().ToString("N"));
+            PageReference newer = fixture.NewArticle("Newer " + Guid.NewGuid().ToString("N"));
             Assert.Equal(new[] { newer, older }, Wiki.RecentlyCreatedArticles(fixture.Wiki).Take(2).Select(p => p.PageLink));
             System.Threading.Thread.Sleep(20);
             Wiki.UpdateArticle(older, "", "changed", "", false, new int[0]);
@@ -124,7 +117,7 @@ namespace WikiTests
         [Fact]
         public void PageEventsKeepNamesAndRoutesCurrent()
         {
-            PageReference article = NewArticle("Renamed " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Renamed " + Guid.NewGuid().ToString("N"));
             PageData pd = DataFactory.Instance.GetPage(article);
             pd.SetValue("PageName", "Now called " + article.ID);
             DataFactory.Instance.Save(pd, SaveAction.Publish);

@@ -23,13 +23,6 @@ namespace WikiTests
             WikiFixture.SignIn("editor");
         }
 
-        private PageReference NewArticle(string name)
-        {
-            PageReference pr = Wiki.CreateNewArticle(fixture.Wiki, name, "<p>" + name + "</p>", "", "", false, new int[0]);
-            WikiFixture.WaitFor(() => Wiki.FindWikiArticle(fixture.Wiki, name) == pr);
-            return pr;
-        }
-
         [Fact]
         public void NamesAndSegmentsFindArticlesInAnyCase()
         {
@@ -43,7 +36,7 @@ namespace WikiTests
         [Fact]
         public void SectionsGetPeerOrdersAtTheEndAndBetween()
         {
-            PageReference article = NewArticle("Peer order " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Peer order " + Guid.NewGuid().ToString("N"));
             PageReference first = Wiki.CreateNewSection(article, "One", "Section", "1", "", PageReference.EmptyReference);
             PageReference last = Wiki.CreateNewSection(article, "Three", "Section", "3", "", PageReference.EmptyReference);
             PageReference middle = Wiki.CreateNewSection(article, "Two", "Section", "2", "", first);
@@ -58,7 +51,7 @@ namespace WikiTests
         [Fact]
         public void VersionsAreFoundByTimeAndRestored()
         {
-            PageReference article = NewArticle("Versions " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Versions " + Guid.NewGuid().ToString("N"));
             Thread.Sleep(20);
             Wiki.UpdateArticle(article, "", "second", "", false, new int[0]);
             DateTime afterSecond = DateTime.Now;
@@ -102,7 +95,7 @@ namespace WikiTests
         [Fact]
         public void UpdatesSaveOnlyOnAChangeOrAComment()
         {
-            PageReference article = NewArticle("Updates " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Updates " + Guid.NewGuid().ToString("N"));
             PageReference section = Wiki.CreateNewSection(article, "Part", "Section", "text", "", PageReference.EmptyReference);
             Func<PageReference, int> versions = pr => PageVersion.List(pr).Count;
 
@@ -124,7 +117,7 @@ namespace WikiTests
         [Fact]
         public void DeletedSectionsLeaveTheArticleButNotItsHistory()
         {
-            PageReference article = NewArticle("Deleting " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Deleting " + Guid.NewGuid().ToString("N"));
             PageReference first = Wiki.CreateNewSection(article, "First", "Section", "1", "", PageReference.EmptyReference);
             PageReference middle = Wiki.CreateNewSection(article, "Middle", "Section", "2", "", PageReference.EmptyReference);
             PageReference last = Wiki.CreateNewSection(article, "Last", "Section", "3", "", PageReference.EmptyReference);
@@ -143,7 +136,7 @@ namespace WikiTests
         [Fact]
         public void RestoringTheWholeArticleHidesLaterSections()
         {
-            PageReference article = NewArticle("Whole " + Guid.NewGuid().ToString("N"));
+            PageReference article = fixture.NewArticle("Whole " + Guid.NewGuid().ToString("N"));
             PageReference early = Wiki.CreateNewSection(article, "Early", "Section", "early", "", PageReference.EmptyReference);
             Thread.Sleep(20);
             DateTime then = DateTime.Now;

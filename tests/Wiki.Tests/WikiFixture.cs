@@ -29,6 +29,14 @@ namespace WikiTests
 
         public PageReference Wiki { get; private set; }
 
+        /// <summary>Creates an article below the wiki root and waits until its name resolves.</summary>
+        public PageReference NewArticle(string name)
+        {
+            PageReference pr = WikiManager.Instance.CreateNewArticle(Wiki, name, "<p>" + name + "</p>", "", "", false, new int[0]);
+            WaitFor(() => WikiManager.Instance.FindWikiArticle(Wiki, name) == pr);
+            return pr;
+        }
+
         public static PageData Page(string path)
         {
             PageData pd = DataFactory.Instance.GetPage(PageReference.StartPage);
