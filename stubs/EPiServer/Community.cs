@@ -383,18 +383,13 @@ namespace EPiServer.Common.Data
 
 namespace EPiServer.Common.Queries
 {
-    public class IntegerCriterion
-    {
-        public int Value { get; set; }
-    }
+    public class IntegerCriterion { }
 
     public abstract class QueryBase
     {
         private readonly Dictionary<string, object> _criteria = new Dictionary<string, object>();
 
-        protected QueryBase(Type entityType) { EntityType = entityType; }
-
-        public Type EntityType { get; private set; }
+        protected QueryBase(Type entityType) { }
 
         protected T GetCriterion<T>(string name) where T : class
         {
@@ -492,11 +487,6 @@ namespace EPiServer.Common.Tags
         internal static Tag GetTag(string name)
         {
             lock (_tags) return _tags.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public static Tag GetTag(int id)
-        {
-            lock (_tags) return _tags.FirstOrDefault(t => t.ID == id);
         }
 
         internal static Tag Store(Tag tag)

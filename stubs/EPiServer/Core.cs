@@ -15,7 +15,7 @@ using EPiServer.Web.PropertyControls;
 namespace EPiServer.Core
 {
     [Serializable]
-    public class PageReference : IComparable
+    public class PageReference
     {
         public int ID { get; private set; }
         public int WorkID { get; private set; }
@@ -46,7 +46,6 @@ namespace EPiServer.Core
         }
 
         public override int GetHashCode() { return ID; }
-        public int CompareTo(object obj) { return ID.CompareTo(((PageReference)obj).ID); }
         public override string ToString() { return WorkID == 0 ? ID.ToString() : ID + "_" + WorkID; }
 
         public static bool operator ==(PageReference a, PageReference b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
@@ -154,7 +153,6 @@ namespace EPiServer.Core
     {
         public string Name { get; set; }
         public virtual object Value { get; set; }
-        public bool IsNull { get { return Value == null; } }
 
         public virtual void ParseToSelf(string value)
         {
@@ -268,9 +266,6 @@ namespace EPiServer.Core
 
     [Serializable]
     public class PropertyGuid : PropertyData { }
-
-    [Serializable]
-    public class PropertyPageType : PropertyNumber { }
 
     /// <summary>A category list; ParseToSelf takes a comma list of category names or ids.</summary>
     [Serializable]

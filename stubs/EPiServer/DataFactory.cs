@@ -97,11 +97,7 @@ namespace EPiServer
         /// <summary>Children ordered by PagePeerOrder, then raises FinishedLoadingChildren.</summary>
         public PageDataCollection GetChildren(PageReference pr)
         {
-            List<int> ids;
-            lock (_sync)
-                ids = _versions.Where(kv => Latest(kv.Key).ParentLink.ID == pr.ID).Select(kv => kv.Key).ToList();
-            PageDataCollection children = new PageDataCollection(ids.Select(id => GetPage(new PageReference(id)))
-                .OrderBy(p => (int?)p["PagePeerOrder"] ?? 0).ThenBy(p => p.PageLink.ID));
+            PageDataCollection children = new PageDataCollection(Children(pr));
             if (FinishedLoadingChildren != null)
                 FinishedLoadingChildren(this, new ChildrenEventArgs(pr, children));
             return children;
@@ -113,12 +109,18 @@ namespace EPiServer
             return v[v.Count - 1];
         }
 
-        private IEnumerable<PageData> Descendants(PageReference pr)
+        /// <summary>The children of pr, ordered by PagePeerOrder, without the event.</summary>
+        private IEnumerable<PageData> Children(PageReference pr)
         {
             List<int> ids;
             lock (_sync)
                 ids = _versions.Where(kv => Latest(kv.Key).ParentLink.ID == pr.ID).Select(kv => kv.Key).ToList();
-            foreach (PageData child in ids.Select(id => GetPage(new PageReference(id))).OrderBy(p => (int?)p["PagePeerOrder"] ?? 0).ThenBy(p => p.PageLink.ID))
+            return ids.Select(id => GetPage(new PageReference(id))).OrderBy(p => (int?)p["PagePeerOrder"] ?? 0).ThenBy(p => p.PageLink.ID).ToList();
+        }
+
+        private IEnumerable<PageData> Descendants(PageReference pr)
+        {
+            foreach (PageData child in Children(pr))
             {
                 yield return child;
                 foreach (PageData d in Descendants(child.PageLink))
@@ -145,13 +147,7 @@ namespace EPiServer
                 string[] ids = (c.Value ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 return ids.Length > 0 && ids.All(id => p.Category.MemberOf(int.Parse(id)));
             }
-            string value = p.Property[c.Name] == null ? null : p.Property[c.Name].ToString();
-            switch (c.Condition)
-            {
-                case CompareCondition.NotEqual: return value != c.Value;
-                case CompareCondition.Contained: return value != null && value.IndexOf(c.Value, StringComparison.OrdinalIgnoreCase) >= 0;
-                default: return value == c.Value;
-            }
+            return p.Property[c.Name] != null && p.Property[c.Name].ToString() == c.Value;
         }
 
         public PageData GetDefaultPageData(PageReference parent, string pageTypeName)
@@ -362,7 +358,7 @@ namespace EPiServer.DataAbstraction
 
 namespace EPiServer.Filters
 {
-    public enum CompareCondition { Equal, NotEqual, GreaterThan, LessThan, Contained, StartsWith, EndsWith }
+    public enum CompareCondition { Equal }
 
     public enum FilterSortDirection { Ascending, Descending }
 

@@ -34,12 +34,12 @@ namespace EPiServer.Research.Wiki.Core
 			}
 		}
 
-		private EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity _currentPageEntity;
+		private PageEntity _currentPageEntity;
 
 		/// <summary>
 		/// The page entity of the current article, created on first use; null for other pages.
 		/// </summary>
-		public EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity CurrentPageEntity
+		public PageEntity CurrentPageEntity
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace EPiServer.Research.Wiki.Core
 				{
 					_currentPageEntity = PageEntityHandler.GetPageEntityByGUID(CurrentPage.PageGuid);
 					if (_currentPageEntity == null)
-						_currentPageEntity = PageEntityHandler.AddPageEntity((EPiServer.Templates.RelatePlus.Templates.PageEntity.PageEntity)Activator.CreateInstance(PageEntityUtils.GetPageEntityType(CurrentPage), CurrentPage.PageGuid, EPiServer.Common.SiteHandler.CurrentSite));
+						_currentPageEntity = PageEntityHandler.AddPageEntity((PageEntity)Activator.CreateInstance(PageEntityUtils.GetPageEntityType(CurrentPage), CurrentPage.PageGuid, EPiServer.Common.SiteHandler.CurrentSite));
 				}
 				return _currentPageEntity;
 			}
