@@ -314,10 +314,10 @@ namespace EPiServer.Research.Wiki
                 var existing = WikiPageNames[curWiki.PageLink];
                 // Matching ignores the work ID, so the entry for any version of this page is
                 // found.
-                var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key);
-                // The old key is removed only when exactly one entry points at this page. The new
-                // name and segment are then added, and taken keys keep their page.
-                if (searchForThis != null && searchForThis.Count() == 1) WikiPageNames[curWiki.PageLink].Remove(searchForThis.First());
+                // Every old key of this page (name and segment) is removed, as on a move to the
+                // waste basket. The new name and segment are then added, and taken keys keep their page.
+                var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key).ToList();
+                searchForThis.ForEach(s => existing.Remove(s));
 
                 AddNamesToList(WikiPageNames[curWiki.PageLink], e.Page);
             }
@@ -565,7 +565,7 @@ namespace EPiServer.Research.Wiki
                 pd.SetValue("ShowTOC", ShowTOC ? true : (bool?)null);
             }
 
-            if (pd.Category.Count != Categories.Length)
+            if (pd.Category.Count != Categories.Length || !Categories.All(id => pd.Category.MemberOf(id)))
             {
                 pd.Category.Clear();
                 Categories.ToList().ForEach(id => pd.Category.Add(id));
@@ -738,6 +738,7 @@ namespace EPiServer.Research.Wiki
             PageReference parent = GetWikiArticle(Article).PageLink;
             PageData pd = DataFactory.Instance.GetDefaultPageData(parent, WIKISECTIONNAME);
             pd.SetValue("PageName", Name);
+            pd.SetValue("Style", Type);
             pd.SetValue("MainBody", Body);
             // Sections start with an empty category list.
             pd.SetValue("PageCategory", new CategoryList());

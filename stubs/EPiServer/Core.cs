@@ -129,7 +129,6 @@ namespace EPiServer.Core
     {
         public PageDataCollection() { }
         public PageDataCollection(IEnumerable<PageData> pages) : base(pages) { }
-        public PageDataCollection(PageData[] pages) : base(pages) { }
 
         public void Add(PageDataCollection pages) { AddRange(pages); }
 
@@ -203,7 +202,6 @@ namespace EPiServer.Core
     public class PropertyString : PropertyData
     {
         public PropertyString() { }
-        public PropertyString(string value) { String = value; }
         public string String { get { return (string)Value ?? string.Empty; } set { Value = value; } }
         public override object Value
         {
@@ -238,8 +236,15 @@ namespace EPiServer.Core
     }
 
     [Serializable]
+    /// <summary>A checkbox: false is kept as null, as an unset box.</summary>
     public class PropertyBoolean : PropertyData
     {
+        public override object Value
+        {
+            get { return base.Value; }
+            set { base.Value = false.Equals(value) ? null : value; }
+        }
+
         public override void ParseToSelf(string value)
         {
             Value = string.IsNullOrEmpty(value) ? null : (object)bool.Parse(value);
@@ -382,7 +387,6 @@ namespace EPiServer.Core
                 }
                 return _instance;
             }
-            set { _instance = value; }
         }
 
         public void Load(string folder)

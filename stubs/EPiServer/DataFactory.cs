@@ -63,7 +63,7 @@ namespace EPiServer
                     pd.Property.Add((string)p.Attribute("name"), prop = new PropertyLongString());
                 prop.ParseToSelf(p.Value);
             }
-            PageReference pr = Save(pd, SaveAction.Publish);
+            PageReference pr = Save(pd, SaveAction.Publish, AccessLevel.NoAccess);
             foreach (XElement child in e.Elements("page"))
                 LoadPage(child, pr);
         }
@@ -171,9 +171,20 @@ namespace EPiServer
             return GetDefaultPageData(parent, pageTypeName);
         }
 
-        /// <summary>Saves a new published version of the page and raises PublishedPage.</summary>
+        /// <summary>Saves as the current user, who needs Publish access to publish, else Edit.</summary>
         public PageReference Save(PageData page, SaveAction action)
         {
+            return Save(page, action, action == SaveAction.Publish ? AccessLevel.Publish : AccessLevel.Edit);
+        }
+
+        /// <summary>
+        /// Saves a new published version of the page and raises PublishedPage; the current user
+        /// needs the given access (NoAccess: none).
+        /// </summary>
+        public PageReference Save(PageData page, SaveAction action, AccessLevel access)
+        {
+            if (!PrincipalInfo.HasAccess(access))
+                throw new UnauthorizedAccessException("The current user may not save this page.");
             if (string.IsNullOrEmpty(page.PageName))
                 throw new ArgumentException("A page needs a name.");
             PageData pd = page.CreateWritableClone();
@@ -204,11 +215,6 @@ namespace EPiServer
             if (PublishedPage != null)
                 PublishedPage(this, new PageEventArgs(link, GetPage(link)));
             return link;
-        }
-
-        public PageReference Save(PageData page, SaveAction action, AccessLevel access)
-        {
-            return Save(page, action);
         }
 
         /// <summary>Lower-case letters, digits and dashes, unique among the page's siblings.</summary>
@@ -299,6 +305,7 @@ namespace EPiServer.DataAbstraction
                 _types.Add(new PageType { ID = _types.Count + 1, Name = name, FileName = template, Definitions = definitions });
         }
 
+        public static List<PageType> List() { lock (_types) return _types.ToList(); }
         public static PageType Load(string name) { lock (_types) return _types.FirstOrDefault(t => t.Name == name); }
         public static PageType Load(int id) { lock (_types) return _types.FirstOrDefault(t => t.ID == id); }
     }

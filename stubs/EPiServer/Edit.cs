@@ -1,6 +1,8 @@
 // Stand-in for the host's edit UI (not the real product): ONE plain page for signed-in users. It
 // lists a page's children through GetChildren, edits one property of the page through the control
 // its CreatePropertyControl() gives and saves the page, and hosts a GuiPlugIn control by its Url.
+// It also creates a published child of a chosen page type, moves the page to the wastebasket and,
+// as the host does, deletes only from the wastebasket, so that the page events are raised from the site.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +23,9 @@ namespace EPiServer.UI
         protected PlaceHolder Editor;
         protected PlaceHolder PlugIn;
         protected Button SaveProperty;
+        protected DropDownList NewPageType;
+        protected TextBox NewPageName;
+        protected Button DeletePage;
 
         private PageData _page;
         private PropertyData _property;
@@ -43,6 +48,7 @@ namespace EPiServer.UI
                 _control.CreateEditControls();
             }
             SaveProperty.Visible = _property != null;
+            DeletePage.Visible = DataFactory.Instance.IsWastebasket(CurrentPageLink) || DataFactory.Instance.IsWastebasket(CurrentPage.ParentLink);
 
             string plugIn = Request.QueryString["plugin"];
             GuiPlugInAttribute attribute = string.IsNullOrEmpty(plugIn) ? null : BuildManager.GetReferencedAssemblies().Cast<Assembly>()
@@ -59,6 +65,31 @@ namespace EPiServer.UI
             Children.DataBind();
             Properties.DataSource = _page.Property.Select(p => p.Name).ToList();
             Properties.DataBind();
+            if (!IsPostBack)
+            {
+                NewPageType.DataSource = EPiServer.DataAbstraction.PageType.List().Select(t => t.Name);
+                NewPageType.DataBind();
+            }
+        }
+
+        protected void CreatePage_Click(object sender, EventArgs e)
+        {
+            PageData child = DataFactory.Instance.GetDefaultPageData(CurrentPageLink, NewPageType.SelectedValue);
+            child.SetValue("PageName", NewPageName.Text);
+            Response.Redirect("edit.aspx?id=" + DataFactory.Instance.Save(child, SaveAction.Publish), true);
+        }
+
+        protected void MoveToWastebasket_Click(object sender, EventArgs e)
+        {
+            DataFactory.Instance.Move(CurrentPageLink, PageReference.WasteBasket);
+            Response.Redirect("edit.aspx?id=" + PageReference.WasteBasket, true);
+        }
+
+        protected void DeletePage_Click(object sender, EventArgs e)
+        {
+            PageReference parent = CurrentPage.ParentLink;
+            DataFactory.Instance.Delete(CurrentPageLink, true);
+            Response.Redirect("edit.aspx?id=" + parent, true);
         }
 
         protected void SaveProperty_Click(object sender, EventArgs e)

@@ -64,6 +64,21 @@ namespace EPiServer
             }
         }
 
+        /// <summary>
+        /// Mono writes __PREVIOUSPAGE escaped (Url.AbsolutePath) but compares it with the unescaped
+        /// FilePath, so a post back to an escaped path would count as a post from another page.
+        /// </summary>
+        protected override NameValueCollection DeterminePostBackMode()
+        {
+            NameValueCollection values = base.DeterminePostBackMode();
+            if (values != null && values["__PREVIOUSPAGE"] != null && Uri.UnescapeDataString(values["__PREVIOUSPAGE"]) == Request.FilePath)
+            {
+                values = new NameValueCollection(values);
+                values.Remove("__PREVIOUSPAGE");
+            }
+            return values;
+        }
+
         protected override void OnPreRenderComplete(EventArgs e)
         {
             base.OnPreRenderComplete(e);
@@ -378,7 +393,7 @@ namespace EPiServer.Web
         public event EventHandler<HtmlRewriteValueEventArgs> HtmlRewriteValue;
         public event EventHandler<HtmlRewriteNameEventArgs> HtmlRewriteName;
 
-        private static readonly Regex Tokens = new Regex(@"<!--.*?-->|<![^>]*>|<(script|style)\b.*?</\1\s*>|</?([a-zA-Z][\w:.-]*)[^>]*>|[^<]+|<", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+        private static readonly Regex Tokens = new Regex(@"<!--.*?-->|<![^>]*>|<(script|style)\b.*?</\1\s*>|</?([a-zA-Z][\w:.-]*)(?:[^>""']|""[^""]*""|'[^']*')*>|[^<]+|<", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
         /// <summary>A Name event per element start, a Value event per text node and per end element.</summary>
         public string Rewrite(string html, HtmlRewriteContext context)
@@ -502,9 +517,11 @@ namespace EPiServer.Web.Hosting
             return Directory.GetFiles(_physical).OrderBy(f => f).Select(f => new UnifiedFile(f, VirtualPath + Path.GetFileName(f))).ToArray();
         }
 
+        /// <summary>Creates the file anew, empty (an old one of that name is emptied).</summary>
         public UnifiedFile CreateFile(string name)
         {
             string file = Path.Combine(_physical, Path.GetFileName(name));
+            File.Create(file).Close();
             return new UnifiedFile(file, VirtualPath + Path.GetFileName(file));
         }
     }

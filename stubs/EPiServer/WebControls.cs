@@ -267,12 +267,5 @@ namespace EPiServer.SpecializedProperties
         {
             return string.Concat(Links.Select(l => "<a href=\"" + HttpUtility.HtmlAttributeEncode(l.Href) + "\" target=\"" + HttpUtility.HtmlAttributeEncode(l.Target) + "\" title=\"" + HttpUtility.HtmlAttributeEncode(l.Title) + "\">" + HttpUtility.HtmlEncode(l.Text) + "</a>").ToArray());
         }
-
-        public override PropertyData Clone()
-        {
-            PropertyLinkCollection p = new PropertyLinkCollection { Name = Name };
-            p.ParseToSelf(ToString());
-            return p;
-        }
     }
 }

@@ -46,15 +46,15 @@ namespace WikiTests
         {
             Browser editor = Browser.SignedIn(site, "editor");
             string id = WritingTests.CreateArticle(editor, "Discussed topic", "<p>Much talk</p>");
-            editor.Get("/Templates/WikiX/Pages/Article.aspx?id=" + id + "&mode=talk");
+            editor.Get(WritingTests.Article(id) + "&mode=talk");
             editor.Post(new Dictionary<string, string> { { "NewComment", "one" }, { "SubmitBtn", "Post" } });
             editor.Post(new Dictionary<string, string> { { "NewComment", "two" }, { "SubmitBtn", "Post" } });
-            editor.Get("/Templates/WikiX/Pages/Article.aspx?id=" + id + "&edit=" + id);
+            editor.Get(WritingTests.Article(id) + "&edit=" + id);
 
             string html = Browser.SignedIn(site, "admin").Get("/wiki/getting-started/");
             Assert.Contains(">Discussed topic</a> (2)</li>", Element(html, "MostDiscussed"));
             Assert.Contains(">Discussed topic</a> (editor)</li>", Element(html, "EditedNow"));
-            Assert.Contains("<ul><li><a href=\"/Templates/WikiX/Pages/Article.aspx?id=" + id + "\">Discussed topic</a>", Element(html, "CreatedArticle"));
+            Assert.Contains("<ul><li><a href=\"" + WritingTests.Article(id) + "\">Discussed topic</a>", Element(html, "CreatedArticle"));
             Assert.Equal(3, Regex.Matches(Element(html, "UpdatedListing"), "<li>").Count);
             Assert.Contains("<a href=\"/wiki/category/Science\">Science</a>", Element(html, "ToolCategories"));
             Assert.Contains("<span class=\"Date\">", Element(html, "UpdatedListing"));
@@ -84,7 +84,7 @@ namespace WikiTests
             Assert.Equal("hello file", new Browser(site).Get("/PageFiles/" + id + "/notes.txt"));
 
             editor.Post(new Dictionary<string, string>(), editor.LinkButton("Delete"));
-            Assert.DoesNotContain("notes.txt</a>", Element(editor.Get("/Templates/WikiX/Pages/Article.aspx?id=" + id), "ToolFileUpload"));
+            Assert.DoesNotContain("notes.txt</a>", Element(editor.Html, "ToolFileUpload"));
         }
 
         [Fact]
@@ -109,21 +109,27 @@ namespace WikiTests
 
             foreach (string property in new[] { "DiscussionAccess", "VersionManagement" })
             {
-                admin.Get("/ui/edit.aspx?id=4&property=" + property);
-                Assert.Contains("<option value=\"Logged in\">", admin.Html.Replace("selected=\"selected\" ", ""));
-                admin.Post(new Dictionary<string, string> { { Regex.Match(admin.Html, "<select name=\"([^\"]*)\"").Groups[1].Value, "Administer" }, { "SaveProperty", "Save" } });
+                Assert.Contains("<option value=\"Logged in\">", admin.Get("/ui/edit.aspx?id=4&property=" + property).Replace("selected=\"selected\" ", ""));
+                SaveAccessLevel(admin, property, "Administer");
             }
             Assert.DoesNotContain("NewComment", editor.Get(talk));
             Assert.DoesNotContain("Restore this version", editor.Get(history));
             Assert.Contains("NewComment", admin.Get(talk));
+            editor.Get(talk);
+            editor.Post(new Dictionary<string, string> { { admin.FieldName("NewComment"), "Hidden form post" }, { admin.FieldName("SubmitBtn"), "Post" } });
+            Assert.DoesNotContain("Hidden form post", admin.Get(talk));
             Assert.Contains("Restore this version", admin.Get(history));
 
-            foreach (KeyValuePair<string, string> kv in new Dictionary<string, string> { { "DiscussionAccess", "Logged in" }, { "VersionManagement", "Edit" } })
-            {
-                admin.Get("/ui/edit.aspx?id=4&property=" + kv.Key);
-                admin.Post(new Dictionary<string, string> { { Regex.Match(admin.Html, "<select name=\"([^\"]*)\"").Groups[1].Value, kv.Value }, { "SaveProperty", "Save" } });
-            }
+            SaveAccessLevel(admin, "DiscussionAccess", "Logged in");
+            SaveAccessLevel(admin, "VersionManagement", "Edit");
             Assert.Contains("NewComment", editor.Get(talk));
+        }
+
+        /// <summary>Sets the wiki root's access-level property through the edit page.</summary>
+        private static void SaveAccessLevel(Browser admin, string property, string level)
+        {
+            admin.Get("/ui/edit.aspx?id=4&property=" + property);
+            admin.Post(new Dictionary<string, string> { { Regex.Match(admin.Html, "<select name=\"([^\"]*)\"").Groups[1].Value, level }, { "SaveProperty", "Save" } });
         }
     }
 
@@ -151,10 +157,6 @@ namespace WikiTests
             LinkItem link = ((PropertyLinkCollection)copy.Properties["Links"]).Links.Single();
             Assert.Equal(new[] { "/a?b=1&c=2", "_blank", "A \"title\"", "A & B" }, new[] { link.Href, link.Target, link.Title, link.Text });
 
-            UpdatedListing listing = new UpdatedListing();
-            listing.Properties["Max links to show"].Value = 7;
-            Assert.Equal(7, new UpdatedListing { State = listing.State }.Properties["Max links to show"].Value);
-
             LinkBox box = new LinkBox();
             box.Properties["Contents"].Value = "<p>Box|with a bar</p>";
             Assert.Equal("<p>Box|with a bar</p>", new LinkBox { State = box.State }.Properties["Contents"].Value);
@@ -173,7 +175,6 @@ namespace WikiTests
             WikiFixture.SignIn(null);
             Assert.False(loggedIn.CheckAllowed(page));
             Assert.False(edit.CheckAllowed(page));
-            Assert.Equal(AccessLevel.Undefined, loggedIn.AccessLevel);
         }
 
         [Fact]

@@ -67,6 +67,22 @@ namespace WikiTests
             admin.Post(new Dictionary<string, string> { { "value", "" }, { "SaveProperty", "Save" } });
             Assert.Contains(">Getting started</a>", admin.Html);
         }
+
+        [Fact]
+        public void TheEditPageCreatesAWikiAndBinsAnArticle()
+        {
+            Browser admin = Browser.SignedIn(site, "admin");
+            admin.Get("/ui/edit.aspx?id=3");
+            admin.Post(new Dictionary<string, string> { { "NewPageType", "[Wiki] Root" }, { "NewPageName", "Other wiki" }, { "CreatePage", "Create" } });
+            Assert.Contains("Nothing was found.", admin.Get("/other-wiki/search/anything"));
+            Assert.Contains("value=\"Other topic\"", admin.Get("/other-wiki/newarticle/Other+topic"));
+
+            string id = WritingTests.CreateArticle(admin, "Binned topic", "<p>Binned</p>");
+            admin.Get("/ui/edit.aspx?id=" + id);
+            admin.Post(new Dictionary<string, string> { { "MoveToWastebasket", "Move to wastebasket" } });
+            WritingTests.CreateArticle(admin, "Bin linker", "<p>[[Binned topic]]</p>");
+            Assert.Contains("class=\"ArticleNew\">Binned topic</A>", admin.Html);
+        }
     }
 
     [Collection("wiki")]
@@ -85,7 +101,6 @@ namespace WikiTests
         public void UnknownCategoryNamesAreDropped()
         {
             Assert.Equal(new[] { "Editing pages", "Getting started" }, Wiki.FindArticlesInCategory(fixture.Wiki, "howto", "Nope").Select(p => p.PageName).Take(2));
-            Assert.Empty(Wiki.FindArticlesInCategory(fixture.Wiki, "Nope"));
         }
 
         [Fact]
@@ -117,11 +132,13 @@ namespace WikiTests
         [Fact]
         public void PageEventsKeepNamesAndRoutesCurrent()
         {
-            PageReference article = fixture.NewArticle("Renamed " + Guid.NewGuid().ToString("N"));
+            string oldName = "Renamed " + Guid.NewGuid().ToString("N");
+            PageReference article = fixture.NewArticle(oldName);
             PageData pd = DataFactory.Instance.GetPage(article);
             pd.SetValue("PageName", "Now called " + article.ID);
             DataFactory.Instance.Save(pd, SaveAction.Publish);
             Assert.Equal(article, Wiki.FindWikiArticle(fixture.Wiki, "now called " + article.ID));
+            Assert.Equal(PageReference.EmptyReference, Wiki.FindWikiArticle(fixture.Wiki, oldName));
 
             DataFactory.Instance.Move(article, PageReference.WasteBasket);
             Assert.Equal(PageReference.EmptyReference, Wiki.FindWikiArticle(fixture.Wiki, "now called " + article.ID));

@@ -107,8 +107,10 @@ namespace WikiTests
 
             Wiki.UpdateArticle(article, "", DataFactory.Instance.GetPage(article)["MainBody"] as string, "just a comment", false, new int[0]);
             Wiki.UpdateArticle(article, "", "changed", "", true, new int[] { 1 });
+            Wiki.UpdateArticle(article, "", "changed", "", true, new int[] { 2 });
             Wiki.UpdateSection(section, "Part", "Note", "text", "");
-            Assert.Equal(3, versions(article));
+            Assert.Equal(4, versions(article));
+            Assert.True(DataFactory.Instance.GetPage(article).Category.MemberOf(2));
             Assert.Equal(2, versions(section));
             Assert.Equal("Note", DataFactory.Instance.GetPage(section)["Style"]);
             Assert.Equal(true, DataFactory.Instance.GetPage(article)["ShowTOC"]);

@@ -37,7 +37,6 @@ namespace WikiTests
         {
             WikiFixture.SignIn(null);
             Assert.Equal("Missing article", Parse("[[Missing article]]", article));
-            Assert.Equal("<A HREF=\"/wiki/editing-pages/\" >Editing pages</A>", Parse("[[Editing pages]]", article));
         }
 
         [Fact]

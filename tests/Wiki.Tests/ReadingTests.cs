@@ -57,7 +57,8 @@ namespace WikiTests
 
             Browser anonymous = new Browser(site);
             anonymous.Get("/EPiServer.Research.Wiki/Pages/DebugWiki.aspx");
-            Assert.Equal("http://127.0.0.1:" + site.Port + "/", anonymous.Redirects.Single().ToString());
+            Assert.Equal(site.Url("/"), anonymous.Redirects.First().ToString());
+            Assert.Equal(site.Url("/wiki/"), anonymous.Url.ToString());
         }
     }
 }

@@ -102,31 +102,36 @@ namespace WikiTests
         /// <summary>Posts the page's form (first form, or the one containing the named field) with its hidden fields and the given values.</summary>
         public string Post(Dictionary<string, string> values, string eventTarget = null)
         {
-            Match form = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline);
-            Dictionary<string, string> fields = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(form.Groups[2].Value, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
-                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            Dictionary<string, string> fields = HiddenFields();
             if (eventTarget != null)
                 fields["__EVENTTARGET"] = eventTarget;
             foreach (KeyValuePair<string, string> kv in values)
                 fields[FieldName(kv.Key)] = kv.Value;
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url, WebUtility.HtmlDecode(form.Groups[1].Value)))
-            {
-                Content = new FormUrlEncodedContent(fields)
-            };
-            return Send(request);
+            return Send(new HttpRequestMessage(HttpMethod.Post, FormAction()) { Content = new FormUrlEncodedContent(fields) });
+        }
+
+        private Match Form() { return Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline); }
+
+        private Uri FormAction() { return new Uri(Url, WebUtility.HtmlDecode(Form().Groups[1].Value)); }
+
+        /// <summary>The hidden fields of the page's form, decoded.</summary>
+        private Dictionary<string, string> HiddenFields()
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Form().Groups[2].Value, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
+                fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            return fields;
         }
 
         /// <summary>Posts the page's form as multipart data with a file in the named file field.</summary>
         public string Upload(string fileField, string fileName, byte[] content, string button)
         {
-            Match form = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"[^>]*>(.*?)</form>", RegexOptions.Singleline);
             MultipartFormDataContent data = new MultipartFormDataContent();
-            foreach (Match m in Regex.Matches(form.Groups[2].Value, "<input type=\"hidden\" name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\""))
-                data.Add(new StringContent(WebUtility.HtmlDecode(m.Groups[2].Value)), m.Groups[1].Value);
+            foreach (KeyValuePair<string, string> kv in HiddenFields())
+                data.Add(new StringContent(kv.Value), kv.Key);
             data.Add(new StringContent("Upload"), FieldName(button));
             data.Add(new ByteArrayContent(content), FieldName(fileField), fileName);
-            return Send(new HttpRequestMessage(HttpMethod.Post, new Uri(Url, WebUtility.HtmlDecode(form.Groups[1].Value))) { Content = data });
+            return Send(new HttpRequestMessage(HttpMethod.Post, FormAction()) { Content = data });
         }
 
         /// <summary>The full name of a field whose name ends in the given ID (or the name itself).</summary>

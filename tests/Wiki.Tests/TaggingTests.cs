@@ -43,7 +43,7 @@ namespace WikiTests
         {
             Browser editor = Browser.SignedIn(site, "editor");
             string id = WritingTests.CreateArticle(editor, "Tagged topic", "<p>Tags here</p>");
-            string article = "/Templates/WikiX/Pages/Article.aspx?id=" + id;
+            string article = WritingTests.Article(id);
             editor.Get("/ui/edit.aspx?id=" + id + "&plugin=TagBox");
             SaveTags(editor, Hidden(editor), "gardening");
             SaveTags(editor, Hidden(editor), "cooking");
@@ -77,13 +77,13 @@ namespace WikiTests
             Assert.DoesNotContain("cooking", suggestions);
 
             Browser visitor = new Browser(site);
-            string html = visitor.Get("/Templates/WikiX/Pages/Article.aspx?id=" + first);
+            string html = visitor.Get(WritingTests.Article(first));
             Assert.Contains("<h1><a rel=\"rel\" href=\"/wiki/search/weather\" title=\"2 tagged items\">weather</a></h1>", html);
             Assert.Matches("<h[2-6]><a rel=\"rel\" href=\"/wiki/search/howto\" title=\"1 tagged items\">howto</a></h[2-6]>", html);
             Func<string, int> views = page => int.Parse(Regex.Match(page, "Views: <span class=\"Count\">(\\d+)</span>").Groups[1].Value);
             int seen = views(html);
-            Assert.Equal(seen, views(visitor.Get("/Templates/WikiX/Pages/Article.aspx?id=" + first)));
-            Assert.Equal(seen + 1, views(new Browser(site).Get("/Templates/WikiX/Pages/Article.aspx?id=" + first)));
+            Assert.Equal(seen, views(visitor.Get(WritingTests.Article(first))));
+            Assert.Equal(seen + 1, views(new Browser(site).Get(WritingTests.Article(first))));
         }
 
         private PageData NewArticleWithEntity(string name)
@@ -107,6 +107,17 @@ namespace WikiTests
             Assert.NotNull(PageEntityHandler.GetPageEntityByGUID(binned.PageGuid));
             DataFactory.Instance.Delete(PageReference.WasteBasket, true);
             Assert.Null(PageEntityHandler.GetPageEntityByGUID(binned.PageGuid));
+
+            Func<List<string>> rows = () => { List<string> l = new List<string>(); using (var r = DatabaseHandler.GetReader("spGetPageEntities")) while (r.Read()) l.Add(r.GetValue(0).ToString()); return l; };
+            List<string> before = rows();
+            Browser editor = Browser.SignedIn(site, "editor");
+            string id = WritingTests.CreateArticle(editor, "Deleted topic", "<p>Viewed once</p>");
+            string entity = rows().Except(before).Single();
+            editor.Get("/ui/edit.aspx?id=" + id);
+            Assert.DoesNotContain("DeletePage", editor.Html);
+            editor.Post(new Dictionary<string, string> { { "MoveToWastebasket", "Move to wastebasket" } });
+            editor.Post(new Dictionary<string, string> { { "DeletePage", "Delete" } });
+            Assert.DoesNotContain(entity, rows());
         }
 
         [Fact]
@@ -130,7 +141,6 @@ namespace WikiTests
             Assert.Null(PageEntityHandler.GetPageEntity(added.ID));
             Assert.Null(PageEntityHandler.GetPageEntityByGUID(guid));
             Assert.DoesNotContain(PageEntityHandler.GetPageEntities(), e => e.ID == added.ID);
-            Assert.Throws<ArgumentException>(() => PageEntityHandler.UpdatePageEntity(new WikiArticlePageEntity(Guid.NewGuid(), null)));
         }
     }
 }

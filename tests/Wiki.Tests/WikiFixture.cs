@@ -50,9 +50,11 @@ namespace WikiTests
             Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(user ?? ""), roles);
         }
 
+        /// <summary>Waits for the condition; the name lists fill on another thread, so a read may fail meanwhile.</summary>
         public static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            Func<bool> met = () => { try { return condition(); } catch (Exception) { return false; } };
+            for (int i = 0; i < 100 && !met(); i++)
                 Thread.Sleep(50);
             Assert.True(condition());
         }

@@ -22,7 +22,7 @@ namespace WikiTests
             return Regex.Match(b.Url.ToString(), @"id=(\d+)").Groups[1].Value;
         }
 
-        private static string Article(string id) { return "/Templates/WikiX/Pages/Article.aspx?id=" + id; }
+        public static string Article(string id) { return "/Templates/WikiX/Pages/Article.aspx?id=" + id; }
 
         [Fact]
         public void ANewArticleIsPublishedFromTheForm()
@@ -42,6 +42,8 @@ namespace WikiTests
             Assert.Contains("new one", b.Get("/wiki/fresh-topic/?mode=history"));
             CreateArticle(b, "Linking topic", "<p>See [[Fresh topic]].</p>");
             Assert.Contains("<A HREF=\"/wiki/fresh-topic/\" >Fresh topic</A>", b.Html);
+            CreateArticle(b, "Café topic", "<p>Escaped name</p>");
+            Assert.Contains("<h1>Caf&#233; topic</h1>", b.Html);
         }
 
         [Fact]
@@ -78,7 +80,8 @@ namespace WikiTests
             b.Post(new Dictionary<string, string> { { "EditName", "Alpha" }, { "BodyText", "alpha text" }, { "SaveBtn", "Save" } });
             string alpha = Regex.Match(b.Html, @"edit=(\d+)"">Edit</a>(?:(?!<h2>|edit=).)*<h2>Alpha</h2>", RegexOptions.Singleline).Groups[1].Value;
             b.Get(Article(id) + "&add=" + alpha);
-            b.Post(new Dictionary<string, string> { { "EditName", "Beta" }, { "BodyText", "beta text" }, { "SaveBtn", "Save" } });
+            b.Post(new Dictionary<string, string> { { "EditName", "Beta" }, { "BodyText", "beta text" }, { "TypeList", "Quote" }, { "SaveBtn", "Save" } });
+            Assert.Contains("<div class='Section Quote'>", b.Html);
             Assert.True(b.Html.IndexOf("<h2>Alpha</h2>") < b.Html.IndexOf("<h2>Beta</h2>"));
             Assert.DoesNotContain("Move up", b.Html.Substring(0, b.Html.IndexOf("<h2>Alpha</h2>")));
             Assert.DoesNotContain("Move down", b.Html.Substring(b.Html.IndexOf("<h2>Beta</h2>")));
@@ -153,6 +156,10 @@ namespace WikiTests
             b.Send(HttpMethod.Post, "/EPiServer.Research.Wiki/Pages/ajaxcall.aspx", new Dictionary<string, string>
             {
                 { "Pr", id }, { "Name", "Ajax topic renamed" }, { "Comment", "by ajax" }, { "TOC", "true" }, { "Categories", "2;3" }, { "Text", "<p>New</p>" }
+            });
+            new Browser(site).Send(HttpMethod.Post, "/EPiServer.Research.Wiki/Pages/ajaxcall.aspx", new Dictionary<string, string>
+            {
+                { "Pr", id }, { "Name", "Anonymous name" }, { "Comment", "" }, { "TOC", "true" }, { "Categories", "" }, { "Text", "<p>Anonymous</p>" }
             });
             string html = b.Get(Article(id));
             Assert.Contains("<h1>Ajax topic renamed</h1>", html);

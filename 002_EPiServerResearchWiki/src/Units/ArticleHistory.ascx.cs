@@ -71,7 +71,7 @@ namespace EPiServer.Research.Wiki.Units
 			}
 			else if (part == "Saved")
 			{
-				return pv.Saved.ToShortDateString() + pv.Saved.ToShortTimeString();
+				return pv.Saved.ToShortDateString() + " " + pv.Saved.ToShortTimeString();
 			}
 			else if (part == "Section")
 			{

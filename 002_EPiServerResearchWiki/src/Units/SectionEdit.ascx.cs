@@ -156,7 +156,8 @@ namespace EPiServer.Research.Wiki.Units
 			}
 			else if (!IsPostBack && HttpContext.Current.Items["ArticleName"] != null)
 			{//inicializujeme nový článek - podle zadaného URL
-				EditName.Text = Server.UrlDecode(HttpContext.Current.Items["ArticleName"].ToString());
+				// The route value is already unescaped but for '+'; Mono's UrlDecode would garble its non-ASCII letters.
+				EditName.Text = Uri.UnescapeDataString(HttpContext.Current.Items["ArticleName"].ToString().Replace('+', ' '));
 			}
 
 

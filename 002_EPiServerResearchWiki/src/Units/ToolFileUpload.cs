@@ -38,6 +38,7 @@ namespace EPiServer.Research.Wiki.Units
                 var files = CurrentPage.GetPageDirectory(false).GetFiles();
                 var deleteFile = files.Where(uf => uf.VirtualPath == e.CommandArgument.ToString()).First();
                 deleteFile.Delete();
+                Response.Redirect(CurrentPage.LinkURL);
             }
         }
 

@@ -10,7 +10,7 @@
     <EPiServer:PageList ID="PageList1" runat="server" DataSource='<%# EPiServer.Research.Wiki.WikiManager.Instance.GetSections(CurrentPage.PageLink) %>'>
         <ItemTemplate>
             <div class='Section <%# Container.CurrentPage["Style"] %>'>
-                <a name="<%# Container.CurrentPage.URLSegment %>"></a>
+                <a name="<%# Container.CurrentPage.URLSegment %>"></a><a name="<%# Server.HtmlEncode(Container.CurrentPage.PageName) %>"></a>
                 <wiki:SectionMenu runat="server" ActivePage='<%# Container.CurrentPage.PageLink %>' />
                 <h2><%# Server.HtmlEncode(Container.CurrentPage.PageName) %></h2>
                 <wiki:Section runat="server" />
