@@ -26,6 +26,7 @@ namespace EPiServer.UI
         protected DropDownList NewPageType;
         protected TextBox NewPageName;
         protected Button DeletePage;
+        protected Button MoveToWastebasket;
 
         private PageData _page;
         private PropertyData _property;
@@ -49,6 +50,7 @@ namespace EPiServer.UI
             }
             SaveProperty.Visible = _property != null;
             DeletePage.Visible = DataFactory.Instance.IsWastebasket(CurrentPageLink) || DataFactory.Instance.IsWastebasket(CurrentPage.ParentLink);
+            MoveToWastebasket.Visible = !DeletePage.Visible && CurrentPageLink.ID != PageReference.RootPage.ID;
 
             string plugIn = Request.QueryString["plugin"];
             GuiPlugInAttribute attribute = string.IsNullOrEmpty(plugIn) ? null : BuildManager.GetReferencedAssemblies().Cast<Assembly>()
