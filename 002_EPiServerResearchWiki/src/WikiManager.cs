@@ -314,10 +314,10 @@ namespace EPiServer.Research.Wiki
                 var existing = WikiPageNames[curWiki.PageLink];
                 // Matching ignores the work ID, so the entry for any version of this page is
                 // found.
+                var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key);
                 // Every old key of this page (name and segment) is removed, as on a move to the
                 // waste basket. The new name and segment are then added, and taken keys keep their page.
-                var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key).ToList();
-                searchForThis.ForEach(s => existing.Remove(s));
+                searchForThis.ToList().ForEach(s => WikiPageNames[curWiki.PageLink].Remove(s));
 
                 AddNamesToList(WikiPageNames[curWiki.PageLink], e.Page);
             }
