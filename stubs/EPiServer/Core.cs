@@ -235,8 +235,8 @@ namespace EPiServer.Core
         }
     }
 
-    [Serializable]
     /// <summary>A checkbox: false is kept as null, as an unset box.</summary>
+    [Serializable]
     public class PropertyBoolean : PropertyData
     {
         public override object Value
