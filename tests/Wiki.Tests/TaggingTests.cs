@@ -109,14 +109,19 @@ namespace WikiTests
             Assert.Null(PageEntityHandler.GetPageEntityByGUID(binned.PageGuid));
 
             Func<List<string>> rows = () => { List<string> l = new List<string>(); using (var r = DatabaseHandler.GetReader("spGetPageEntities")) while (r.Read()) l.Add(r.GetValue(0).ToString()); return l; };
-            List<string> before = rows();
             Browser editor = Browser.SignedIn(site, "editor");
+            editor.Get("/ui/edit.aspx?id=" + WritingTests.CreateArticle(editor, "Kept in the bin", "<p>Stays</p>"));
+            editor.Post(new Dictionary<string, string> { { "MoveToWastebasket", "Move to wastebasket" } });
+            List<string> before = rows();
             string id = WritingTests.CreateArticle(editor, "Deleted topic", "<p>Viewed once</p>");
             string entity = rows().Except(before).Single();
             editor.Get("/ui/edit.aspx?id=" + id);
             Assert.DoesNotContain("DeletePage", editor.Html);
             editor.Post(new Dictionary<string, string> { { "MoveToWastebasket", "Move to wastebasket" } });
+            editor.Get("/ui/edit.aspx?id=" + id);
             editor.Post(new Dictionary<string, string> { { "DeletePage", "Delete" } });
+            Assert.Contains(">Kept in the bin</a>", editor.Html);
+            Assert.DoesNotContain(">Deleted topic</a>", editor.Html);
             Assert.DoesNotContain(entity, rows());
         }
 

@@ -47,6 +47,9 @@ namespace EPiServer.Research.Wiki.Core
                 if (DataFactory.Instance.GetPage(e.PageLink).PageTypeName.StartsWith("[Wiki]"))
                 {
                     PageData Wiki = WikiManager.Instance.GetWikiRoot(e.PageLink);
+                    // A page outside any wiki (in the wastebasket) has no settings to hide by.
+                    if (Wiki == null)
+                        return;
 
                     // Each flag is set by the property having any value at all, whatever that
                     // value is.
