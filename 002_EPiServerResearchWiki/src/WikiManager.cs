@@ -203,32 +203,40 @@ namespace EPiServer.Research.Wiki
         {
             // Only a move to the waste basket is treated as a delete. Other moves leave the names
             // unchanged.
-            if (e.TargetLink == PageReference.WasteBasket)
+            pagenameslock.AcquireWriterLock(-1);
+            try
             {
-                // Only wiki roots are keys of the outer dictionary.
-                if (WikiPageNames.ContainsKey(e.PageLink))
+                if (e.TargetLink == PageReference.WasteBasket)
                 {
-                    //Case 1. Deleted a WIKIROOT object
-                    WikiPageNames.Remove(e.PageLink);
-                    // Route names are the prefix plus this ID, matching AddWikiRoutes.
-                    string ID = e.PageLink.ID.ToString();
-                    RemoveRootRoutes(ID);
-                }
-                else
-                {
-                    //Case 2. Deleted a WIKIARTICLE object
-                    PageData del = DataFactory.Instance.GetPage(e.PageLink);
-                    // Sections and discussions have no entries, so nothing is removed for them.
-                    if (del.PageTypeName != WIKIARTICLENAME) return; //only remove from name-list if articles was deleted
-                    var curWiki = GetWikiRoot(del);
-                    if (curWiki != null && WikiPageNames.ContainsKey(curWiki.PageLink))
+                    // Only wiki roots are keys of the outer dictionary.
+                    if (WikiPageNames.ContainsKey(e.PageLink))
                     {
-                        // Keys are copied to a list first. Removing entries while enumerating the
-                        // dictionary would throw InvalidOperationException.
-                        var deletethem = WikiPageNames[curWiki.PageLink].Where(kv => kv.Value == e.PageLink).Select(kv => kv.Key).ToList();
-                        deletethem.ForEach(s => WikiPageNames[curWiki.PageLink].Remove(s));
+                        //Case 1. Deleted a WIKIROOT object
+                        WikiPageNames.Remove(e.PageLink);
+                        // Route names are the prefix plus this ID, matching AddWikiRoutes.
+                        string ID = e.PageLink.ID.ToString();
+                        RemoveRootRoutes(ID);
+                    }
+                    else
+                    {
+                        //Case 2. Deleted a WIKIARTICLE object
+                        PageData del = DataFactory.Instance.GetPage(e.PageLink);
+                        // Sections and discussions have no entries, so nothing is removed for them.
+                        if (del.PageTypeName != WIKIARTICLENAME) return; //only remove from name-list if articles was deleted
+                        var curWiki = GetWikiRoot(del);
+                        if (curWiki != null && WikiPageNames.ContainsKey(curWiki.PageLink))
+                        {
+                            // Keys are copied to a list first. Removing entries while enumerating the
+                            // dictionary would throw InvalidOperationException.
+                            var deletethem = WikiPageNames[curWiki.PageLink].Where(kv => kv.Value == e.PageLink).Select(kv => kv.Key).ToList();
+                            deletethem.ForEach(s => WikiPageNames[curWiki.PageLink].Remove(s));
+                        }
                     }
                 }
+            }
+            finally
+            {
+                pagenameslock.ReleaseWriterLock();
             }
         }
 
@@ -268,7 +276,7 @@ namespace EPiServer.Research.Wiki
             // link. The empty list exists at once, so lookups succeed and find nothing until
             // BuildNameList finishes.
             WikiPageNames.Add(new PageReference(pd.PageLink.ID, true), new Dictionary<string, PageReference>());
-            // Runs in the background and does not take pagenameslock.
+            // Runs in the background; it waits for the writer lock that the caller holds.
             ThreadPool.QueueUserWorkItem(BuildNameList, pd);
         }
 
@@ -276,19 +284,29 @@ namespace EPiServer.Research.Wiki
         {
             PageData pd = o as PageData;
 
-            var nameList = WikiPageNames[new PageReference(pd.PageLink.ID, true)];
-
-            foreach (PageData article in DataFactory.Instance.GetChildren(pd.PageLink))
+            // Runs on a thread-pool thread, so it takes the writer lock like every other change of the
+            // name lists, and readers wait until the list is whole.
+            pagenameslock.AcquireWriterLock(-1);
+            try
             {
-                // Only direct children of article type are listed. Sections and discussions are
-                // not.
-                if (article.PageTypeName != WIKIARTICLENAME) continue;
+                var nameList = WikiPageNames[new PageReference(pd.PageLink.ID, true)];
 
-                AddNamesToList(nameList, article);
+                foreach (PageData article in DataFactory.Instance.GetChildren(pd.PageLink))
+                {
+                    // Only direct children of article type are listed. Sections and discussions are
+                    // not.
+                    if (article.PageTypeName != WIKIARTICLENAME) continue;
+
+                    AddNamesToList(nameList, article);
+                }
+                // The root's own names go in last. Because the first entry for a key wins, an article
+                // with the same name or segment keeps that key.
+                AddNamesToList(nameList, pd);
             }
-            // The root's own names go in last. Because the first entry for a key wins, an article
-            // with the same name or segment keeps that key.
-            AddNamesToList(nameList, pd);
+            finally
+            {
+                pagenameslock.ReleaseWriterLock();
+            }
         }
 
         /// <summary>
@@ -300,26 +318,34 @@ namespace EPiServer.Research.Wiki
         {
             // A root publish registers the root and then returns at the article check below.
             // Republishing a known root is ignored by AddWikiRoot.
-            if (e.Page.PageTypeName == WIKIROOTNAME)
+            pagenameslock.AcquireWriterLock(-1);
+            try
             {
-                AddWikiRoot(e.Page);
+                if (e.Page.PageTypeName == WIKIROOTNAME)
+                {
+                    AddWikiRoot(e.Page);
+                }
+
+                if (e.Page.PageTypeName != WIKIARTICLENAME) return;
+                //Also if route of an existing wiki article is modified it is also here
+
+                PageData curWiki = GetWikiRoot(e.Page);
+                if (curWiki != null && WikiPageNames.ContainsKey(curWiki.PageLink))
+                {
+                    var existing = WikiPageNames[curWiki.PageLink];
+                    // Matching ignores the work ID, so the entry for any version of this page is
+                    // found.
+                    var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key);
+                    // Every old key of this page (name and segment) is removed, as on a move to the
+                    // waste basket. The new name and segment are then added, and taken keys keep their page.
+                    searchForThis.ToList().ForEach(s => WikiPageNames[curWiki.PageLink].Remove(s));
+
+                    AddNamesToList(WikiPageNames[curWiki.PageLink], e.Page);
+                }
             }
-
-            if (e.Page.PageTypeName != WIKIARTICLENAME) return;
-            //Also if route of an existing wiki article is modified it is also here
-
-            PageData curWiki = GetWikiRoot(e.Page);
-            if (curWiki != null && WikiPageNames.ContainsKey(curWiki.PageLink))
+            finally
             {
-                var existing = WikiPageNames[curWiki.PageLink];
-                // Matching ignores the work ID, so the entry for any version of this page is
-                // found.
-                var searchForThis = existing.Where(vp => e.PageLink.CompareToIgnoreWorkID(vp.Value)).Select(vp => vp.Key);
-                // Every old key of this page (name and segment) is removed, as on a move to the
-                // waste basket. The new name and segment are then added, and taken keys keep their page.
-                searchForThis.ToList().ForEach(s => WikiPageNames[curWiki.PageLink].Remove(s));
-
-                AddNamesToList(WikiPageNames[curWiki.PageLink], e.Page);
+                pagenameslock.ReleaseWriterLock();
             }
         }
 
@@ -332,17 +358,25 @@ namespace EPiServer.Research.Wiki
         public PageReference FindWikiArticle(PageReference sender, string Name)
         {
             var curWiki = GetWikiRoot(sender);
-            if (curWiki != null)
+            pagenameslock.AcquireReaderLock(-1);
+            try
             {
-                if (WikiPageNames.ContainsKey(curWiki.PageLink))
+                if (curWiki != null)
                 {
-                    // The name is lower-cased here, so callers may pass any case. A missing root,
-                    // wiki or name returns EmptyReference.
-                    if (WikiPageNames[curWiki.PageLink].ContainsKey(Name.ToLower()))
+                    if (WikiPageNames.ContainsKey(curWiki.PageLink))
                     {
-                        return WikiPageNames[curWiki.PageLink][Name.ToLower()];
+                        // The name is lower-cased here, so callers may pass any case. A missing root,
+                        // wiki or name returns EmptyReference.
+                        if (WikiPageNames[curWiki.PageLink].ContainsKey(Name.ToLower()))
+                        {
+                            return WikiPageNames[curWiki.PageLink][Name.ToLower()];
+                        }
                     }
                 }
+            }
+            finally
+            {
+                pagenameslock.ReleaseReaderLock();
             }
             return PageReference.EmptyReference;
         }
@@ -357,19 +391,27 @@ namespace EPiServer.Research.Wiki
         {
             var tor = new List<string>();
             var curWiki = GetWikiRoot(sender);
-            if (curWiki != null)
+            pagenameslock.AcquireReaderLock(-1);
+            try
             {
-                if (WikiPageNames.ContainsKey(curWiki.PageLink))
+                if (curWiki != null)
                 {
-                    foreach(string s in WikiPageNames[curWiki.PageLink].Keys)
+                    if (WikiPageNames.ContainsKey(curWiki.PageLink))
                     {
-                        // The keys are lower-case, so the query is lower-cased to match in any case.
-                        if(s.Contains(query.ToLower()))
+                        foreach(string s in WikiPageNames[curWiki.PageLink].Keys)
                         {
-                            tor.Add(s);
+                            // The keys are lower-case, so the query is lower-cased to match in any case.
+                            if(s.Contains(query.ToLower()))
+                            {
+                                tor.Add(s);
+                            }
                         }
                     }
                 }
+            }
+            finally
+            {
+                pagenameslock.ReleaseReaderLock();
             }
             return tor;
         }
@@ -612,14 +654,22 @@ namespace EPiServer.Research.Wiki
             // the same key.
             Random rnd = new Random();
             PageReference rt = GetWikiRoot(cur).PageLink;
-            if (WikiPageNames.ContainsKey(rt))
+            pagenameslock.AcquireReaderLock(-1);
+            try
             {
-                string[] arrayOfKeys = WikiPageNames[rt].Keys.ToArray();
-                // Pages with two keys (name and segment) are twice as likely to be picked.
-                return WikiPageNames[rt][arrayOfKeys[rnd.Next(0, arrayOfKeys.Length)]];
+                if (WikiPageNames.ContainsKey(rt) && WikiPageNames[rt].Count > 0)
+                {
+                    string[] arrayOfKeys = WikiPageNames[rt].Keys.ToArray();
+                    // Pages with two keys (name and segment) are twice as likely to be picked.
+                    return WikiPageNames[rt][arrayOfKeys[rnd.Next(0, arrayOfKeys.Length)]];
+                }
+                else
+                    return cur;
             }
-            else
-                return cur;
+            finally
+            {
+                pagenameslock.ReleaseReaderLock();
+            }
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace EPiServer.Research.Wiki
 			if (inNoParse && e.NodeType == XmlNodeType.EndElement && e.Name.ToLower() == "noparse")
 				inNoParse = false;
 
-			if (e.NodeType == XmlNodeType.Text && !inEditSection && !inNoParse)
+			if (e.NodeType == XmlNodeType.Text && !inEditSection && !inLink && !inNoParse)
 			{
 				PageReference pr = PermanentLinkUtility.GetPageReference(e.Context.InternalUrl);
 				if (pr != PageReference.EmptyReference)

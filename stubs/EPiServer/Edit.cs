@@ -1,6 +1,6 @@
 // Stand-in for the host's edit UI (not the real product): ONE plain page for signed-in users. It
 // lists a page's children through GetChildren, edits one property of the page through the control
-// its CreatePropertyControl() gives and saves the page, and hosts a GuiPlugIn control by its Url.
+// its CreatePropertyControl() gives and saves the page, and hosts an edit-panel GuiPlugIn control by its Url.
 // It also creates a published child of a chosen page type, moves the page to the wastebasket and,
 // as the host does, deletes only from the wastebasket, so that the page events are raised from the site.
 using System;
@@ -55,7 +55,7 @@ namespace EPiServer.UI
             string plugIn = Request.QueryString["plugin"];
             GuiPlugInAttribute attribute = string.IsNullOrEmpty(plugIn) ? null : BuildManager.GetReferencedAssemblies().Cast<Assembly>()
                 .SelectMany(a => a.GetTypes()).SelectMany(t => t.GetCustomAttributes(typeof(GuiPlugInAttribute), false).Cast<GuiPlugInAttribute>())
-                .FirstOrDefault(g => g.DisplayName == plugIn);
+                .FirstOrDefault(g => g.DisplayName == plugIn && g.Area == PlugInArea.EditPanel);
             if (attribute != null)
                 PlugIn.Controls.Add(LoadControl(attribute.Url));
         }

@@ -11,9 +11,10 @@ namespace WikiTests
         public EditorAdapterTests(SiteFixture site) { this.site = site; }
 
         [Fact]
-        public void ThePageIdAnswersThePagesLink()
+        public void ThePageIdAnswersThePagesLinkToEditorsOnly()
         {
-            Assert.Equal("/Templates/WikiX/Pages/Article.aspx?id=5", new Browser(site).Get(Adapter + "?pageID=5"));
+            Assert.Equal("/Templates/WikiX/Pages/Article.aspx?id=5", Browser.SignedIn(site, "editor").Get(Adapter + "?pageID=5"));
+            Assert.Equal("You do not have access rights to this page", new Browser(site).Get(Adapter + "?pageID=5"));
         }
 
         [Fact]

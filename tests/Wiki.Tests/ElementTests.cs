@@ -85,6 +85,8 @@ namespace WikiTests
 
             editor.Post(new Dictionary<string, string>(), editor.LinkButton("Delete"));
             Assert.DoesNotContain("notes.txt</a>", Element(editor.Html, "ToolFileUpload"));
+            editor.Upload("NewFile", "it's.txt", Encoding.UTF8.GetBytes("quoted"), "UploadBtn");
+            Assert.Contains("{title:'it\\u0027s.txt', onclick:function(){insertContent('[[file:it\\u0027s.txt]]');}}", editor.Get(WritingTests.Article(id) + "&edit=" + id));
         }
 
         [Fact]
@@ -120,6 +122,11 @@ namespace WikiTests
             Assert.DoesNotContain("Hidden form post", admin.Get(talk));
             Assert.Contains("Restore this version", admin.Get(history));
 
+            SaveAccessLevel(admin, "VersionManagement", "Read");
+            Browser visitor = new Browser(site);
+            visitor.Get(history);
+            visitor.Post(new Dictionary<string, string>(), visitor.LinkButton("Restore this version"));
+            Assert.Equal(System.Net.HttpStatusCode.InternalServerError, visitor.Status);
             SaveAccessLevel(admin, "DiscussionAccess", "Logged in");
             SaveAccessLevel(admin, "VersionManagement", "Edit");
             Assert.Contains("NewComment", editor.Get(talk));
@@ -149,11 +156,11 @@ namespace WikiTests
         {
             CustomLinks links = new CustomLinks();
             ((PropertyAccessLevel)links.Properties[0]).AccessLevel = AccessLevel.Edit;
-            links.Properties["Title"].Value = "Links, and more";
+            links.Properties["Title"].Value = "Café links, and more";
             ((PropertyLinkCollection)links.Properties["Links"]).Links.Add(new LinkItem { Href = "/a?b=1&c=2", Target = "_blank", Title = "A \"title\"", Text = "A & B" });
             CustomLinks copy = new CustomLinks { State = links.State };
             Assert.Equal(AccessLevel.Edit, ((PropertyAccessLevel)copy.Properties[0]).AccessLevel);
-            Assert.Equal("Links, and more", copy.Properties["Title"].Value);
+            Assert.Equal("Café links, and more", copy.Properties["Title"].Value);
             LinkItem link = ((PropertyLinkCollection)copy.Properties["Links"]).Links.Single();
             Assert.Equal(new[] { "/a?b=1&c=2", "_blank", "A \"title\"", "A & B" }, new[] { link.Href, link.Target, link.Title, link.Text });
 

@@ -56,6 +56,11 @@ namespace WikiTests
             editor.Get("/ui/edit.aspx?id=" + id + "&plugin=TagBox");
             SaveTags(editor, "", "");
             Assert.Contains("<div class=\"Tags\"></div>", editor.Get(article));
+
+            editor.Get("/ui/edit.aspx?id=" + PageReference.StartPage + "&plugin=TagBox");
+            SaveTags(editor, "", "gardening");
+            Assert.Equal(System.Net.HttpStatusCode.OK, editor.Status);
+            Assert.Equal("", Hidden(editor));
         }
 
         [Fact]

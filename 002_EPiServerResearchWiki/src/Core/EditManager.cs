@@ -31,7 +31,7 @@ namespace EPiServer.Research.Wiki.Core
     {
         private object _locallock = new object();
 
-        private static EditManager _instance;
+        private static EditManager _instance = new EditManager();
         public static EditManager Instance
         {
             get
@@ -51,16 +51,16 @@ namespace EPiServer.Research.Wiki.Core
 
         public bool GetLock(PageReference id)
         {
-            // The holder may renew their own lock. Another user's live lock refuses the request,
-            // while an expired lock has already been dropped by IsLocked.
-            if (IsLocked(id))
-            {
-                if (_locks[id].User != ((ProfileBase)EPiServerProfile.Current).UserName)
-                    return false;
-            }
-
             lock (_locallock)
             {
+                // The holder may renew their own lock. Another user's live lock refuses the request,
+                // while an expired lock has already been dropped by IsLocked.
+                if (IsLocked(id))
+                {
+                    if (_locks[id].User != ((ProfileBase)EPiServerProfile.Current).UserName)
+                        return false;
+                }
+
                 EditData ed = new EditData();
                 ed.Timestamp = DateTime.Now;
                 ed.User = ((ProfileBase)EPiServerProfile.Current).UserName;
@@ -83,12 +83,15 @@ namespace EPiServer.Research.Wiki.Core
         {
             // The indexer throws if no entry exists, including one that has already expired and
             // been removed, so check IsLocked first.
-            return EPiServerProfile.Get(_locks[pr].User);
+            lock (_locallock)
+                return EPiServerProfile.Get(_locks[pr].User);
         }
 
         public PageDataCollection ListLockedPages()
         {
-            List<PageReference> listPr = _locks.Keys.ToList();
+            List<PageReference> listPr;
+            lock (_locallock)
+                listPr = _locks.Keys.ToList();
             PageListDB pList = new PageListDB();
 
             foreach (PageReference pr in listPr)
@@ -109,16 +112,16 @@ namespace EPiServer.Research.Wiki.Core
 
         public bool IsLocked(PageReference id)
         {
-            if (!_locks.ContainsKey(id))
-                return false;
-
-            // For example, a lock taken at 10:00:00 counts until 10:00:29.999, and the first check
-            // at or after 10:00:30 removes it.
-            if ((DateTime.Now - _locks[id].Timestamp).TotalSeconds < 30)
-                return true;
-
             lock (_locallock)
             {
+                if (!_locks.ContainsKey(id))
+                    return false;
+
+                // For example, a lock taken at 10:00:00 counts until 10:00:29.999, and the first check
+                // at or after 10:00:30 removes it.
+                if ((DateTime.Now - _locks[id].Timestamp).TotalSeconds < 30)
+                    return true;
+
                 _locks.Remove(id);
             }
 

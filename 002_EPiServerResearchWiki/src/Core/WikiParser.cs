@@ -46,7 +46,7 @@ namespace EPiServer.Research.Wiki.Core
 							css = "float:" + m.Groups["imageloc"].Value;
 							if (m.Groups["imageloc"].Value == "center")
 							{
-								css = "float: middle";
+								css = "display: block; margin: 0 auto";
 							}
 							css += "; padding: 4px 4px 4px 4px; ";
 						}

@@ -71,7 +71,7 @@ namespace EPiServer.Research.Wiki.DynamicContent
 			try
 			{
 				byte[] encodedDataAsBytes= Convert.FromBase64String(encodedData);
-				string returnValue = Encoding.ASCII.GetString(encodedDataAsBytes);
+				string returnValue = Encoding.UTF8.GetString(encodedDataAsBytes);
 				return returnValue;
 			}
 			catch (Exception)
@@ -82,7 +82,7 @@ namespace EPiServer.Research.Wiki.DynamicContent
 
 		private static string EncodeTo64(string toEncode)
 		{
-			byte[] toEncodeAsBytes = Encoding.ASCII.GetBytes(toEncode);
+			byte[] toEncodeAsBytes = Encoding.UTF8.GetBytes(toEncode);
 			string returnValue= Convert.ToBase64String(toEncodeAsBytes);
 			return returnValue;
 		}

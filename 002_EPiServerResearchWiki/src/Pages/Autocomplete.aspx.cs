@@ -21,7 +21,8 @@ namespace EPiServer.Research.Wiki.Pages
 
                 List<string> names = WikiManager.Instance.FindWikiArticleArray(this.CurrentPageLink, query);
 
-                foreach (string name in names)
+                int limit;
+                foreach (string name in int.TryParse(maxLimit, out limit) ? names.Take(limit) : names)
                 {
                     sb.Append(name).Append("\n");
                 }

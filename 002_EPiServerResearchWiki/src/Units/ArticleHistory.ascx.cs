@@ -105,8 +105,9 @@ namespace EPiServer.Research.Wiki.Units
 				{
 					WikiManager.Instance.RestoreToVersion(pv.ID, pv.Saved);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
 				}
 			}
 			Response.Redirect(this.CurrentPage.LinkURL);
@@ -122,8 +123,9 @@ namespace EPiServer.Research.Wiki.Units
 				{
 					WikiManager.Instance.RestoreEntireArticle(pv.ID, pv.Saved);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
 				}
 			}
 			Response.Redirect(this.CurrentPage.LinkURL);

@@ -181,8 +181,9 @@ namespace EPiServer.Research.Wiki.Units
                 // characters.
                 xw.WriteElementString("description", TextIndexer.StripHtml((string)pd["MainBody"], 250));
                 xw.WriteElementString("guid", link);
-                // "r" gives the RFC 1123 date format that RSS pubDate expects.
-                xw.WriteElementString("pubDate", pd.Changed.ToString("r"));
+                // "r" gives the RFC 1123 date format that RSS pubDate expects; it labels the time GMT
+                // without converting it, so the time is made universal first.
+                xw.WriteElementString("pubDate", pd.Changed.ToUniversalTime().ToString("r"));
 
                 foreach (Int32 catId in pd.Category)
                     xw.WriteElementString("category", pd.Category.GetCategoryName(catId));

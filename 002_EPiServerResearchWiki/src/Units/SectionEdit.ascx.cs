@@ -64,11 +64,11 @@ namespace EPiServer.Research.Wiki.Units
 			if (ud != null)
 			{
 				var qFiles = from ff in ud.GetFiles()
-				             where images.IndexOf( Path.GetExtension(ff.Name).ToLower() ) == -1
+				             where !images.Split(',').Contains(Path.GetExtension(ff.Name).ToLower())
 							 select ff.Name;
 
 				var qImages = from ff in ud.GetFiles()
-							 where images.IndexOf(Path.GetExtension(ff.Name).ToLower()) > -1
+							 where images.Split(',').Contains(Path.GetExtension(ff.Name).ToLower())
 							 select ff.Name;
 
 				string[] imgMenu = qFiles.ToArray();
@@ -78,7 +78,7 @@ namespace EPiServer.Research.Wiki.Units
 					gFiles = "[";
 					foreach (string img in imgMenu)
 					{
-						gFiles += "{title:'" + img + "', onclick:function(){insertContent('[[file:" + img + "]]');}}," ;
+						gFiles += "{title:'" + HttpUtility.JavaScriptStringEncode(img) + "', onclick:function(){insertContent('[[file:" + HttpUtility.JavaScriptStringEncode(img) + "]]');}}," ;
 					}
 					gFiles = gFiles.TrimEnd(',');
 					gFiles += "]";
@@ -90,7 +90,7 @@ namespace EPiServer.Research.Wiki.Units
 					gImages = "[";
 					foreach (string img in fileMenu)
 					{
-						gImages += "{title:'" + img + "', onclick:function(){insertContent('[[image:" + img + "]]');}}," ;
+						gImages += "{title:'" + HttpUtility.JavaScriptStringEncode(img) + "', onclick:function(){insertContent('[[image:" + HttpUtility.JavaScriptStringEncode(img) + "]]');}}," ;
 					}
 					gImages = gImages.TrimEnd(',');
 					gImages += "]";

@@ -36,8 +36,9 @@ namespace EPiServer.Research.Wiki.Units
             if(e.CommandName=="DELETEFILE")
             {
                 var files = CurrentPage.GetPageDirectory(false).GetFiles();
-                var deleteFile = files.Where(uf => uf.VirtualPath == e.CommandArgument.ToString()).First();
-                deleteFile.Delete();
+                var deleteFile = files.Where(uf => uf.VirtualPath == e.CommandArgument.ToString()).FirstOrDefault();
+                if (deleteFile != null)
+                    deleteFile.Delete();
                 Response.Redirect(CurrentPage.LinkURL);
             }
         }

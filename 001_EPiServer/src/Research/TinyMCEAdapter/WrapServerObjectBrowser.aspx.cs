@@ -34,11 +34,13 @@ namespace EPiServer.Research.TinyMCEAdapter
                 else
                     TabSelectPage.Visible = false;
             }
+
+            base.OnInit(e);
         }
 
         protected override void OnPreInit(EventArgs e)
         {
-            if (!String.IsNullOrEmpty(Request["pageID"]))
+            if (!String.IsNullOrEmpty(Request["pageID"]) && Security.PrincipalInfo.HasEditAccess)
             {
                 string pageID = Request["pageID"];
                 string url = DataFactory.Instance.GetPage(new PageReference(Convert.ToInt32(pageID))).LinkURL;

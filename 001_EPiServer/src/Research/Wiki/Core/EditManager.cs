@@ -7,7 +7,7 @@ using EPiServer.Core;
 
 namespace EPiServer.Research.Wiki.Core {
 	public class EditManager {
-		private static EditManager _instance;
+		private static EditManager _instance = new EditManager();
 
 		#region +Instance
 
@@ -31,13 +31,13 @@ namespace EPiServer.Research.Wiki.Core {
 		/// Returns true if lock was acquired
 		/// </summary>
 		public bool GetLock(PageReference id) {
-			// A lock held by the current user is not refused; re-acquiring resets Timestamp,
-			// giving another thirty seconds.
-			if ( IsLocked(id) ) {
-				if ( _locks[ id ].User != EPiServerProfile.Current.UserName )
-					return false;
-			}
 			lock ( _locallock ) {
+				// A lock held by the current user is not refused; re-acquiring resets Timestamp,
+				// giving another thirty seconds.
+				if ( IsLocked(id) ) {
+					if ( _locks[ id ].User != EPiServerProfile.Current.UserName )
+						return false;
+				}
 				EditData ed = new EditData();
 				ed.Timestamp = DateTime.Now;
 				ed.User = EPiServerProfile.Current.UserName;
@@ -63,7 +63,8 @@ namespace EPiServer.Research.Wiki.Core {
 
 		public EPiServerProfile WhoLocked(PageReference pr) {
 			// The page must have an entry, or the indexer throws KeyNotFoundException.
-			return EPiServerProfile.Get(_locks[ pr ].User);
+			lock ( _locallock )
+				return EPiServerProfile.Get(_locks[ pr ].User);
 		}
 
 		Dictionary<PageReference, EditData> _locks;
@@ -72,7 +73,9 @@ namespace EPiServer.Research.Wiki.Core {
 		#region +ListLockedPages()
 
 		public PageDataCollection ListLockedPages() {
-			List<PageReference> list = _locks.Keys.ToList();
+			List<PageReference> list;
+			lock ( _locallock )
+				list = _locks.Keys.ToList();
 			// Works on a copied key list, because IsLocked may remove entries while filtering.
 			list.RemoveAll(pr => !IsLocked(pr));
 			return new PageDataCollection(list.Select(pr => DataFactory.Instance.GetPage(pr)).ToArray());
@@ -84,11 +87,11 @@ namespace EPiServer.Research.Wiki.Core {
 		/// Auto removes expired locks
 		/// </summary>
 		public bool IsLocked(PageReference id) {
-			if ( !_locks.ContainsKey(id) ) return false;
-			// Locks last under thirty seconds from Timestamp; an older entry is removed here, so
-			// this check also prunes.
-			if ( (DateTime.Now - _locks[ id ].Timestamp).TotalSeconds < 30 ) return true;
 			lock ( _locallock ) {
+				if ( !_locks.ContainsKey(id) ) return false;
+				// Locks last under thirty seconds from Timestamp; an older entry is removed here, so
+				// this check also prunes.
+				if ( (DateTime.Now - _locks[ id ].Timestamp).TotalSeconds < 30 ) return true;
 				_locks.Remove(id);
 			}
 			return false;

@@ -55,7 +55,7 @@ namespace EPiServer.Research.Wiki.Core
                             wwww = "float:" + HttpUtility.HtmlAttributeEncode(m.Groups["imageloc"].Value);
                             if (m.Groups["imageloc"].Value == "center")
                             {
-                                wwww = "float: middle";
+                                wwww = "display: block; margin: 0 auto";
                             }
                             wwww += "; padding: 4px 4px 4px 4px; ";
                         }

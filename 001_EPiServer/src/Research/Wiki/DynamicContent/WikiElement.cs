@@ -65,7 +65,7 @@ namespace EPiServer.Research.Wiki.DynamicContent
             {
                 byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedData);
                 string returnValue =
-                   System.Text.Encoding.ASCII.GetString(encodedDataAsBytes);
+                   System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
                 return returnValue;
             }
             catch (Exception)
@@ -76,7 +76,7 @@ namespace EPiServer.Research.Wiki.DynamicContent
 
         private static string EncodeTo64(string toEncode)
         {
-            byte[] toEncodeAsBytes = System.Text.Encoding.ASCII.GetBytes(toEncode);
+            byte[] toEncodeAsBytes = System.Text.Encoding.UTF8.GetBytes(toEncode);
             string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
             return returnValue;
         }

@@ -70,7 +70,7 @@ namespace EPiServer.Research.Wiki.Units
             }
             else if (part == "Saved")
             {
-                return item.Saved.ToShortDateString() + item.Saved.ToShortTimeString();
+                return item.Saved.ToShortDateString() + " " + item.Saved.ToShortTimeString();
             }
             else if (part == "Section")
             {
@@ -100,8 +100,9 @@ namespace EPiServer.Research.Wiki.Units
             {
                 WikiManager.Instance.RestoreToVersion(pv.ID, pv.Saved);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
             }
             Response.Redirect(CurrentPage.LinkURL);
         }
@@ -114,8 +115,9 @@ namespace EPiServer.Research.Wiki.Units
             {
                 WikiManager.Instance.RestoreEntireArticle(pv.ID, pv.Saved);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
             }
             
 

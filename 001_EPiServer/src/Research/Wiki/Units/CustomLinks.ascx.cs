@@ -4,6 +4,7 @@ using EPiServer.Core;
 using EPiServer.SpecializedProperties;
 using EPiServer.Research.Wiki.DynamicContent;
 using System.Linq;
+using System.Web;
 
 namespace EPiServer.Research.Wiki.Units
 {
@@ -27,7 +28,7 @@ namespace EPiServer.Research.Wiki.Units
         {
             headline.Text = pdc["Title"].ToString();
             PropertyLinkCollection links = pdc["Links"] as PropertyLinkCollection;
-            var mylinks = links.Links.Select(li => "<a href=\"" + li.Href + "\" target=\"" + li.Target + "\" title=\"" + li.Title + "\">" + li.Text + "</a>");
+            var mylinks = links.Links.Select(li => "<a href=\"" + HttpUtility.HtmlAttributeEncode(li.Href) + "\" target=\"" + HttpUtility.HtmlAttributeEncode(li.Target) + "\" title=\"" + HttpUtility.HtmlAttributeEncode(li.Title) + "\">" + HttpUtility.HtmlEncode(li.Text) + "</a>");
             linklist.DataSource = mylinks;
             linklist.DataBind();
         }

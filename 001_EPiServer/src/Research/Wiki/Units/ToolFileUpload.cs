@@ -52,8 +52,10 @@ namespace EPiServer.Research.Wiki.Units
                 UnifiedFile[] files = CurrentPage.GetPageDirectory(false).GetFiles();
                 UnifiedFile f = (from uf in files
                  where uf.VirtualPath == e.CommandArgument.ToString()
-                 select uf).First();
-                f.Delete();
+                 select uf).FirstOrDefault();
+                if (f != null)
+                    f.Delete();
+                Response.Redirect(CurrentPage.LinkURL);
 
             }
 
@@ -66,6 +68,8 @@ namespace EPiServer.Research.Wiki.Units
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void UploadBtn_Click(object sender, EventArgs e)
         {
+            if (!NewFile.HasFile)
+                return;
             UnifiedDirectory dir = CurrentPage.GetPageDirectory(true);
             UnifiedFile f = dir.CreateFile(NewFile.FileName);
             System.IO.Stream streamToDb = f.Open(System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);

@@ -71,6 +71,7 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity
             
 			PageEntityFactory.UpdatePageEntity(pageEntity);
             CacheHandler.RemoveCachedObject(pageEntity);
+            CacheHandler.RemoveCachedObject(new string[] { "PageEntity", TPR_LIST_CACHE_KEY });
         }
 
         public static void RemovePageEntity(PageEntity pageEntity)
@@ -79,6 +80,7 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity
 
             PageEntityFactory.RemovePageEntity(pageEntity);
             CacheHandler.RemoveCachedObject(pageEntity);
+            CacheHandler.RemoveCachedObject(new string[] { "PageEntity", TPR_LIST_CACHE_KEY });
         }
 		
 		#endregion

@@ -29,7 +29,7 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox
     /// Hosts the tag control and a button.
     /// The button takes tags selected in the control and applies them to the current page.
     /// </summary>
-    [GuiPlugIn(DisplayName = "TagBox", Description = "Tagging control for PageEntity", Area = PlugInArea.AdminMenu, Url = "~/Templates/PageEntity/TagBox/TagBoxPlugin.ascx")]
+    [GuiPlugIn(DisplayName = "TagBox", Description = "Tagging control for PageEntity", Area = PlugInArea.EditPanel, Url = "~/Templates/PageEntity/TagBox/TagBoxPlugin.ascx")]
     public class TagBoxPlugin : UserControlBase
     {
         /// <summary>
@@ -76,6 +76,14 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox
         {
             _currentPageEntity = PageEntityHandler.GetPageEntityByGUID(CurrentPage.PageGuid);
             PageEntity newPageEntity;
+
+            // A page whose type has no entity class cannot be tagged: nothing is stored, and the
+            // box shows no tags.
+            if (_currentPageEntity == null && PageEntityUtils.GetPageEntityType(CurrentPage) == null)
+            {
+                TagBoxCtrl.Tags = new TagCollection();
+                return;
+            }
 
             //If there is no existing page entity create a new one
             if (_currentPageEntity == null)

@@ -15,6 +15,11 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox
         /// </summary>
         private static bool isInitialized = false;
 
+        /// <summary>
+        /// Shared by every module instance, so that only one of them registers the handler.
+        /// </summary>
+        private static readonly object initLock = new object();
+
         public void Dispose()
         {
         }
@@ -24,9 +29,9 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity.TagBox
         /// </summary>
         public void Init(HttpApplication context)
         {
-            // The lock is on this instance, while several module instances can run Init. The
-            // static flag is what stops a second registration.
-            lock(this)
+            // Several module instances can run Init; the static lock and flag stop a second
+            // registration.
+            lock(initLock)
             {
                 if (!isInitialized)
                 {
