@@ -142,7 +142,7 @@ namespace EPiServer.Research.Wiki.Core
 				xml.WriteElementString("link", url);
 				xml.WriteElementString("description", TextIndexer.StripHtml((string)pd["MainBody"], 250));
 				xml.WriteElementString("guid", url);
-				xml.WriteElementString("pubDate", pd.Changed.ToString("r"));
+				xml.WriteElementString("pubDate", pd.Changed.ToUniversalTime().ToString("r"));
 				foreach (int c in pd.Category)
 				{
 					xml.WriteElementString("category", pd.Category.GetCategoryName(c));

@@ -105,9 +105,9 @@ namespace EPiServer.Research.Wiki.Units
 				{
 					WikiManager.Instance.RestoreToVersion(pv.ID, pv.Saved);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
+					throw;
 				}
 			}
 			Response.Redirect(this.CurrentPage.LinkURL);
@@ -123,9 +123,9 @@ namespace EPiServer.Research.Wiki.Units
 				{
 					WikiManager.Instance.RestoreEntireArticle(pv.ID, pv.Saved);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
-					throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
+					throw;
 				}
 			}
 			Response.Redirect(this.CurrentPage.LinkURL);

@@ -100,9 +100,9 @@ namespace EPiServer.Research.Wiki.Units
             {
                 WikiManager.Instance.RestoreToVersion(pv.ID, pv.Saved);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
+                throw;
             }
             Response.Redirect(CurrentPage.LinkURL);
         }
@@ -115,9 +115,9 @@ namespace EPiServer.Research.Wiki.Units
             {
                 WikiManager.Instance.RestoreEntireArticle(pv.ID, pv.Saved);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                throw new InvalidOperationException("The version could not be restored: " + ex.Message, ex);
+                throw;
             }
             
 
