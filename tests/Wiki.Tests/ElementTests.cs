@@ -127,6 +127,7 @@ namespace WikiTests
             visitor.Get(history);
             visitor.Post(new Dictionary<string, string>(), visitor.LinkButton("Restore this version"));
             Assert.Equal(System.Net.HttpStatusCode.InternalServerError, visitor.Status);
+
             SaveAccessLevel(admin, "DiscussionAccess", "Logged in");
             SaveAccessLevel(admin, "VersionManagement", "Edit");
             Assert.Contains("NewComment", editor.Get(talk));
