@@ -701,10 +701,10 @@ namespace EPiServer.Research.Wiki
             cols.Add(Instance.CreateCriteria(CompareCondition.Equal, "PageTypeID", PropertyDataType.PageType, PageType.Load(WIKIARTICLENAME).ID.ToString(), false));
             cols.Add(Instance.CreateCriteria(CompareCondition.Equal, "PageTypeID", PropertyDataType.PageType, PageType.Load(WIKISECTIONNAME).ID.ToString(), false));
 
-            PageDataCollection cur2 = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
+            PageDataCollection pages = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
             // Sorts the collection in place, newest change first.
-            new FilterPropertySort("PageChanged", FilterSortDirection.Descending).Filter(cur2);
-            return cur2;
+            new FilterPropertySort("PageChanged", FilterSortDirection.Descending).Filter(pages);
+            return pages;
         }
 
         /// <summary>
@@ -721,9 +721,9 @@ namespace EPiServer.Research.Wiki
             // example "3,7".
             string[] ids = CategoryNames.Where(cn => Category.Find(cn) != null).Select(cn => Category.Find(cn).ID.ToString()).ToArray();
             cols.Add(CreateCriteria(CompareCondition.Equal, "PageCategory", PropertyDataType.Category, string.Join(",", ids), true));
-            PageDataCollection cur2 = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
+            PageDataCollection pages = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
             // A new collection, ordered by name.
-            return new PageDataCollection(cur2.OrderBy(p => p.PageName).ToArray());
+            return new PageDataCollection(pages.OrderBy(p => p.PageName).ToArray());
         }
 
         /// <summary>
@@ -738,9 +738,9 @@ namespace EPiServer.Research.Wiki
             PropertyCriteriaCollection cols = new PropertyCriteriaCollection();
             cols.Add(CreateCriteria(CompareCondition.Equal, "PageTypeID", PropertyDataType.PageType, PageType.Load(WIKIARTICLENAME).ID.ToString(), true));
 
-            PageDataCollection cur2 = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
-            new FilterPropertySort("PageCreated", FilterSortDirection.Descending).Filter(cur2);
-            return cur2;
+            PageDataCollection pages = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
+            new FilterPropertySort("PageCreated", FilterSortDirection.Descending).Filter(pages);
+            return pages;
         }
 
         /// <summary>
@@ -756,16 +756,16 @@ namespace EPiServer.Research.Wiki
             PropertyCriteriaCollection cols = new PropertyCriteriaCollection();
             cols.Add(CreateCriteria(CompareCondition.Equal, "PageTypeID", PropertyDataType.PageType, PageType.Load(WIKIDISCUSSIONNAME).ID.ToString(), false));
 
-            PageDataCollection cur2 = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
+            PageDataCollection pages = DataFactory.Instance.FindPagesWithCriteria(curWiki.PageLink, cols);
             
             // Discussion posts are grouped by their parent page and counted.
-            IEnumerable<k<PageReference, int>> r1 = cur2.GroupBy(p => p.ParentLink).Select(g => new k<PageReference, int>(g.Key, g.Count()));
+            IEnumerable<ParentCount<PageReference, int>> counts = pages.GroupBy(p => p.ParentLink).Select(g => new ParentCount<PageReference, int>(g.Key, g.Count()));
 
             // Ascending then reversed gives the highest count first. A negative or zero MaxCount
             // returns nothing.
-            r1 = r1.OrderBy(a => a.Count).Reverse().Take(MaxCount);
+            counts = counts.OrderBy(a => a.Count).Reverse().Take(MaxCount);
             PageDataCollection rt = new PageDataCollection();
-            foreach (k<PageReference, int> q in r1)
+            foreach (ParentCount<PageReference, int> q in counts)
             {
                 // The count is added to a writable copy and lives only on the returned page. It is
                 // never saved here.

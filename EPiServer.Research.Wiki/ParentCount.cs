@@ -3,9 +3,9 @@ namespace EPiServer.Research.Wiki
 	/// <summary>
 	/// A pair of a parent and a count, as MostDiscussed groups the discussion posts by their page.
 	/// </summary>
-	public class k<T1, T2>
+	public class ParentCount<T1, T2>
 	{
-		public k(T1 parent, T2 count)
+		public ParentCount(T1 parent, T2 count)
 		{
 			Parent = parent;
 			Count = count;
