@@ -96,14 +96,13 @@ namespace EPiServer.Research.Wiki
         /// </summary>
         public void InitRootWikis()
         {
-            // Infinite timeout (-1). The reader lock makes the common case cheap once the
-            // dictionary exists.
-            pagenameslock.AcquireReaderLock(-1);
+            // The reader lock makes the common case cheap once the dictionary exists.
+            pagenameslock.AcquireReaderLock(Timeout.Infinite);
             if (null == WikiPageNames)
             {
                 // Upgrading can let another writer run first, so the null check is repeated under
                 // the writer lock.
-                LockCookie lky = pagenameslock.UpgradeToWriterLock(-1);
+                LockCookie lky = pagenameslock.UpgradeToWriterLock(Timeout.Infinite);
                 if (null == WikiPageNames)
                 {
                     // The name lists of the roots are filled on thread-pool threads (see
@@ -203,7 +202,7 @@ namespace EPiServer.Research.Wiki
         {
             // Only a move to the waste basket is treated as a delete. Other moves leave the names
             // unchanged.
-            pagenameslock.AcquireWriterLock(-1);
+            pagenameslock.AcquireWriterLock(Timeout.Infinite);
             try
             {
                 if (e.TargetLink == PageReference.WasteBasket)
@@ -286,7 +285,7 @@ namespace EPiServer.Research.Wiki
 
             // Runs on a thread-pool thread, so it takes the writer lock like every other change of the
             // name lists, and readers wait until the list is whole.
-            pagenameslock.AcquireWriterLock(-1);
+            pagenameslock.AcquireWriterLock(Timeout.Infinite);
             try
             {
                 var nameList = WikiPageNames[new PageReference(pd.PageLink.ID, true)];
@@ -318,7 +317,7 @@ namespace EPiServer.Research.Wiki
         {
             // A root publish registers the root and then returns at the article check below.
             // Republishing a known root is ignored by AddWikiRoot.
-            pagenameslock.AcquireWriterLock(-1);
+            pagenameslock.AcquireWriterLock(Timeout.Infinite);
             try
             {
                 if (e.Page.PageTypeName == WIKIROOTNAME)
@@ -358,7 +357,7 @@ namespace EPiServer.Research.Wiki
         public PageReference FindWikiArticle(PageReference sender, string Name)
         {
             var curWiki = GetWikiRoot(sender);
-            pagenameslock.AcquireReaderLock(-1);
+            pagenameslock.AcquireReaderLock(Timeout.Infinite);
             try
             {
                 if (curWiki != null)
@@ -391,7 +390,7 @@ namespace EPiServer.Research.Wiki
         {
             var tor = new List<string>();
             var curWiki = GetWikiRoot(sender);
-            pagenameslock.AcquireReaderLock(-1);
+            pagenameslock.AcquireReaderLock(Timeout.Infinite);
             try
             {
                 if (curWiki != null)
@@ -654,7 +653,7 @@ namespace EPiServer.Research.Wiki
             // the same key.
             Random rnd = new Random();
             PageReference rt = GetWikiRoot(cur).PageLink;
-            pagenameslock.AcquireReaderLock(-1);
+            pagenameslock.AcquireReaderLock(Timeout.Infinite);
             try
             {
                 if (WikiPageNames.ContainsKey(rt) && WikiPageNames[rt].Count > 0)
@@ -814,9 +813,9 @@ namespace EPiServer.Research.Wiki
                 {
                     // Inserting directly under the article uses the range from 0 to the first
                     // section's order. Example: first section at 10000 gives 5000. With no
-                    // sections, 20000 is used, so the midpoint is 10000, the same as SECTIONDIST.
+                    // sections, twice SECTIONDIST is used, so the midpoint is SECTIONDIST.
                     start = 0;
-                    finish = sections.Count > 0 ? (sections[0]["PagePeerOrder"] as int?).Value : 20000;
+                    finish = sections.Count > 0 ? (sections[0]["PagePeerOrder"] as int?).Value : 2 * SECTIONDIST;
                 }
                 else
                 {
@@ -825,9 +824,9 @@ namespace EPiServer.Research.Wiki
                     start = (DataFactory.Instance.GetPage(BelowThis)["PagePeerOrder"] as int?).Value;
                     if (BelowThis == sections[sections.Count - 1].PageLink)
                     {
-                        // 20000 is twice SECTIONDIST, so the midpoint lands one SECTIONDIST after
-                        // the last section, as when appending.
-                        finish = start + 20000;
+                        // With twice SECTIONDIST the midpoint lands one SECTIONDIST after the last
+                        // section, as when appending.
+                        finish = start + 2 * SECTIONDIST;
                     }
                     else
                     {

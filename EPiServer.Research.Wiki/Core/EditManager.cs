@@ -57,13 +57,13 @@ namespace EPiServer.Research.Wiki.Core
                 // while an expired lock has already been dropped by IsLocked.
                 if (IsLocked(id))
                 {
-                    if (_locks[id].User != ((ProfileBase)EPiServerProfile.Current).UserName)
+                    if (_locks[id].User != EPiServerProfile.Current.UserName)
                         return false;
                 }
 
                 EditData ed = new EditData();
                 ed.Timestamp = DateTime.Now;
-                ed.User = ((ProfileBase)EPiServerProfile.Current).UserName;
+                ed.User = EPiServerProfile.Current.UserName;
                 _locks[id] = ed;
             }
 

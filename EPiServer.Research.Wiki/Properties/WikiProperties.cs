@@ -24,7 +24,7 @@ namespace EPiServer.Research.Wiki.Properties
             // "Logged in" is not an AccessLevel name, so it is checked first. It only asks whether
             // the current profile is non-anonymous and ignores the page's access rights.
             if (IsLoggedIn)
-                return !((ProfileBase)EPiServerProfile.Current).IsAnonymous;
+                return !EPiServerProfile.Current.IsAnonymous;
 
             return pd.QueryDistinctAccess(AccessLevel);
         }

@@ -37,7 +37,7 @@ namespace EPiServer.Research.Wiki.Units
         protected void Page_Load(object sender, EventArgs e)
         {
             if (!IsPostBack)
-                ((System.Web.UI.Control)LeftMenuXhtml).DataBind();
+                LeftMenuXhtml.DataBind();
         }
         #endregion
     }

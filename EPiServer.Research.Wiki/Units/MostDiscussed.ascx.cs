@@ -26,7 +26,7 @@ namespace EPiServer.Research.Wiki.Units
     {
       PropertyNumber  propertyNumber = new PropertyNumber(5);
       propertyNumber.Name = "Max links to show";
-      this.properties.Add((PropertyData) propertyNumber);
+      this.properties.Add(propertyNumber);
     }
 
     /// <summary>
@@ -35,8 +35,8 @@ namespace EPiServer.Research.Wiki.Units
     public override void SetProperties(PropertyDataCollection pdc)
     {
       this.ArticleList.MaxCount = Convert.ToInt32(pdc["Max links to show"].Value);
-      this.ArticleList.DataSource = (object) WikiManager.Instance.MostDiscussed(this.CurrentPage.PageLink, this.ArticleList.MaxCount);
-      ((Control) this.ArticleList).DataBind();
+      this.ArticleList.DataSource = WikiManager.Instance.MostDiscussed(this.CurrentPage.PageLink, this.ArticleList.MaxCount);
+      this.ArticleList.DataBind();
     }
 
     protected override void OnLoad(EventArgs e)

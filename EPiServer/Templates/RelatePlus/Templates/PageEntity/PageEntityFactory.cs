@@ -52,7 +52,7 @@ namespace EPiServer.Templates.RelatePlus.Templates.PageEntity
 
             // The GUID is cast to object so this call resolves the same way as the other reader
             // calls. Returns null when no row matches.
-            using (DbDataReader reader = DatabaseHandler.GetReader("spGetPageEntityByPageGUID", (object)guid))
+            using (DbDataReader reader = DatabaseHandler.GetReader("spGetPageEntityByPageGUID", guid))
             {
                 if (reader.Read())
                 {
