@@ -51,8 +51,7 @@ namespace EPiServer.Research.Wiki.Units
     public string GetAmountDiscussions(object dataitem)
     {
       PageData pd = dataitem as PageData;
-      return (Enumerable.Where<PageData>((IEnumerable<PageData>) DataFactory.Instance.GetChildren(pd.PageLink), 
-          (Func<PageData, bool>) (p => p.PageTypeName == "[Wiki] Discussion")).Count<PageData>()).ToString();
+      return DataFactory.Instance.GetChildren(pd.PageLink).Where(p => p.PageTypeName == "[Wiki] Discussion").Count().ToString();
     }
 
     protected override string GetAscxUrl()
